@@ -1,0 +1,701 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using Agilent.B1500.GuiModels;
+using Agilent.B1500.GuiModels.Applications;
+using Agilent.B1500.Nls;
+using Agilent.B1500.Session;
+using Agilent.B1500.Test.Bench.ServiceInterface;
+using Agilent.B1500.Test.Methods.ServiceInterface;
+
+namespace Agilent.B1500.Test.Operation
+{
+    /// <summary>
+    /// Runs the working setup of a test bench and shows its setup and results: the test screen,
+    /// the run soft key, the data displays and the test operation's dialogs.
+    /// </summary>
+    public class TestOperationCoordinator : IDisposable
+    {
+        /// <summary>
+        /// The size of a picture of the data display.
+        /// </summary>
+        private static readonly Size pictureSize = new Size(640, 480);
+
+        private readonly ITestBench bench;
+        private readonly TestOperationUI ui;
+        private readonly ITestOperationConfiguration configuration;
+
+        /// <summary>
+        /// True for sizable data display windows, false for fixed tool windows.
+        /// </summary>
+        private readonly bool relocatable;
+
+        /// <summary>
+        /// The open data displays.
+        /// </summary>
+        private readonly List<DataDisplay> displays = new List<DataDisplay>();
+
+        private DialogboxServiceProvider baseMessageBox;
+        private bool messengerEnabled = true;
+        private IItemizer itemizer;
+        private MenuItem singleKey;
+        private MultiDisplayIndicator multiDisplayIndicator;
+        private AutoExportIndicator autoExportIndicator;
+        private AutoRecordIndicator autoRecordIndicator;
+
+        private DataDisplayProperties properties = new DataDisplayProperties();
+        private DataDisplay baseDisplay;
+        private int displayCount;
+        private bool multiDisplay;
+        private bool autoExport;
+        private string exportFolder = String.Empty;
+        private bool autoRecord;
+
+        /// <summary>
+        /// The result of the last finished run, or null.
+        /// </summary>
+        private ITestResult workingData;
+
+        /// <summary>
+        /// True from the start of a run until its end is handled.
+        /// </summary>
+        private bool running;
+
+        /// <summary>
+        /// The display receiving the running test's result, or null.
+        /// </summary>
+        private DataDisplay receiver;
+
+        private bool disposed;
+
+        /// <summary>
+        /// Prepares the test screen for the bench's working setup.
+        /// </summary>
+        /// <param name="bench">The bench to run on.</param>
+        /// <param name="ui">The test screen.</param>
+        /// <param name="configuration">What the instrument model offers.</param>
+        /// <param name="indicator">The progress window the loading steps are reported on.</param>
+        /// <param name="relocatable">True on the desktop, false in full-screen.</param>
+        public TestOperationCoordinator(ITestBench bench, TestOperationUI ui, ITestOperationConfiguration configuration,
+            IProgressIndicator indicator, bool relocatable)
+        {
+            if (bench == null || ui == null || configuration == null || indicator == null)
+                throw new ArgumentNullException();
+            this.bench = bench;
+            this.ui = ui;
+            this.configuration = configuration;
+            this.relocatable = relocatable;
+
+            indicator.PerformStepEvents("Reading the working test setup...");
+            ITestSetup setup = bench.Fixtures.Working.Setup;
+            workingData = bench.Console.Result;
+
+            indicator.PerformStepEvents("Preparing the test screen...");
+            ui.ShowSetup(setup);
+            // The console reports on its own thread; the screen's handle is what marshals it back.
+            if (!ui.IsHandleCreated)
+            {
+                IntPtr handle = ui.Handle;
+            }
+
+            indicator.PerformStepEvents("Connecting to the test console...");
+            bench.Console.StateChanged += new EventHandler(HandleConsoleStateChanged);
+        }
+
+        /// <summary>
+        /// Raised on the UI thread when a run starts or ends.
+        /// </summary>
+        public event EventHandler StateChanged;
+
+        /// <summary>
+        /// Whether the base data display is shown.
+        /// </summary>
+        public bool DataDisplayVisible
+        {
+            get { return baseDisplay != null && baseDisplay.Visible; }
+        }
+
+        /// <summary>
+        /// Whether a working setup exists.
+        /// </summary>
+        public bool TestSelected
+        {
+            get { return bench.Fixtures.Working.Setup != null; }
+        }
+
+        /// <summary>
+        /// Whether data can be saved at all: a working setup exists.
+        /// </summary>
+        public bool WorkingDataApplicable
+        {
+            get { return TestSelected; }
+        }
+
+        /// <summary>
+        /// Whether there is working data: a finished run's result.
+        /// </summary>
+        public bool WorkingDataAvailable
+        {
+            get { return workingData != null; }
+        }
+
+        /// <summary>
+        /// The window dialogs are owned by.
+        /// </summary>
+        private Form Owner
+        {
+            get { return ui.FindForm(); }
+        }
+
+        /// <summary>
+        /// Sets the message box runtime errors are shown through.
+        /// </summary>
+        public void InitializeBaseMessageBox(DialogboxServiceProvider provider)
+        {
+            baseMessageBox = provider;
+        }
+
+        /// <summary>
+        /// Later runtime errors are no longer shown through the base message box.
+        /// </summary>
+        public void DisableMessenger()
+        {
+            messengerEnabled = false;
+        }
+
+        /// <summary>
+        /// Puts the run key on the soft-key panel.
+        /// </summary>
+        public void SetItemizer(IItemizer itemizer)
+        {
+            this.itemizer = itemizer;
+            singleKey = new MenuItem("Single", new EventHandler(RunSingle));
+            singleKey.Enabled = bench.Console.State == States.Void;
+            itemizer.Items = new MenuItem[] { singleKey };
+        }
+
+        /// <summary>
+        /// Sets the panel showing whether multi display is on.
+        /// </summary>
+        public void SetIndicator(MultiDisplayIndicator indicator)
+        {
+            multiDisplayIndicator = indicator;
+            indicator.On = multiDisplay;
+        }
+
+        /// <summary>
+        /// Sets the panel showing whether auto export is on.
+        /// </summary>
+        public void SetIndicator(AutoExportIndicator indicator)
+        {
+            autoExportIndicator = indicator;
+            indicator.On = autoExport;
+        }
+
+        /// <summary>
+        /// Sets the panel showing whether auto record is on.
+        /// </summary>
+        public void SetIndicator(AutoRecordIndicator indicator)
+        {
+            autoRecordIndicator = indicator;
+            indicator.On = autoRecord;
+        }
+
+        /// <summary>
+        /// Shows the base data display with the working data and brings it forward.
+        /// </summary>
+        public void ShowBaseDataDisplay()
+        {
+            if (baseDisplay == null)
+            {
+                baseDisplay = OpenDisplay("Data Display");
+                baseDisplay.Result = workingData;
+            }
+            baseDisplay.Show();
+            baseDisplay.Activate();
+        }
+
+        /// <summary>
+        /// Lists the open data displays to bring one forward or close it.
+        /// </summary>
+        public void ManageDataDisplay()
+        {
+            using (DataDisplayListDialog dialog = new DataDisplayListDialog(displays))
+            {
+                dialog.ShowDialog(Owner);
+            }
+        }
+
+        /// <summary>
+        /// Edits the properties the data displays draw with; they apply to open and new displays.
+        /// </summary>
+        public void ChangeDataDisplayProperties()
+        {
+            DataDisplayProperties edited = properties.Clone();
+            using (SimpleDialog dialog = new SimpleDialog("Default Data Display Properties", true))
+            {
+                PropertyGrid grid = new PropertyGrid();
+                grid.SelectedObject = edited;
+                dialog.AddBody(grid);
+                dialog.ClientSize = new Size(360, 320);
+                if (dialog.ShowDialog(Owner) != DialogResult.OK) return;
+            }
+            properties = edited;
+            foreach (DataDisplay display in displays)
+                display.Properties = edited;
+        }
+
+        /// <summary>
+        /// Switches whether each new run opens another data display.
+        /// </summary>
+        public void ToggleMultiDisplayEnabled()
+        {
+            multiDisplay = !multiDisplay;
+            if (multiDisplayIndicator != null) multiDisplayIndicator.On = multiDisplay;
+        }
+
+        /// <summary>
+        /// Edits the switching matrix connections kept on the bench.
+        /// </summary>
+        public void ShowMatrixOperation()
+        {
+            if (!configuration.MatrixSupported) return;
+            int[] connections = new int[4];
+            int[] kept = bench.MatrixConnections;
+            if (kept != null)
+                Array.Copy(kept, connections, Math.Min(kept.Length, connections.Length));
+            using (MatrixDialog dialog = new MatrixDialog(connections))
+            {
+                if (dialog.ShowDialog(Owner) == DialogResult.OK)
+                    bench.MatrixConnections = dialog.Connections;
+            }
+        }
+
+        /// <summary>
+        /// Shows the working setup's name, description and sweep values.
+        /// </summary>
+        public void ShowTestInformation()
+        {
+            ITestSetup setup = bench.Fixtures.Working.Setup;
+            if (setup == null) return;
+            using (SimpleDialog dialog = new SimpleDialog("About This Test", false))
+            {
+                TextBox text = new TextBox();
+                text.Multiline = true;
+                text.ReadOnly = true;
+                text.ScrollBars = ScrollBars.Vertical;
+                text.Text = setup.Profile.Name + "\r\n\r\n" + setup.Profile.Description + "\r\n\r\n" + TestOperationUI.DescribeSweep(setup);
+                dialog.AddBody(text);
+                dialog.ShowDialog(Owner);
+            }
+        }
+
+        /// <summary>
+        /// Switches auto export and auto record.
+        /// </summary>
+        public void ShowAutoExportSetup()
+        {
+            using (AutoExportDialog dialog = new AutoExportDialog(autoExport, exportFolder, autoRecord))
+            {
+                if (dialog.ShowDialog(Owner) != DialogResult.OK) return;
+                exportFolder = dialog.ExportFolder;
+                // Auto export needs a folder to write to.
+                autoExport = dialog.ExportOn && exportFolder.Length > 0;
+                autoRecord = dialog.RecordOn;
+            }
+            if (autoExportIndicator != null) autoExportIndicator.On = autoExport;
+            if (autoRecordIndicator != null) autoRecordIndicator.On = autoRecord;
+        }
+
+        /// <summary>
+        /// Makes the test setup in the file the working setup; on failure nothing changes.
+        /// </summary>
+        public void ImportWorkingTestSetup(string path)
+        {
+            TestSetup setup;
+            try
+            {
+                setup = TestSetup.Load(path);
+            }
+            catch (Exception e) when (!(e is NlsException))
+            {
+                throw new NlsException("\"" + path + "\" cannot be read as a test setup.\r\n" + e.Message, e);
+            }
+            bench.Fixtures.Working.Setup = setup;
+            ui.ShowSetup(setup);
+        }
+
+        /// <summary>
+        /// Writes the working setup to the file.
+        /// </summary>
+        public void ExportWorkingTestSetup(string path)
+        {
+            ITestSetup setup = bench.Fixtures.Working.Setup;
+            if (setup == null) throw new NlsException("There is no test setup to export.");
+            try
+            {
+                setup.Save(path);
+            }
+            catch (Exception e) when (!(e is NlsException))
+            {
+                throw new NlsException("The test setup cannot be written to \"" + path + "\".\r\n" + e.Message, e);
+            }
+        }
+
+        /// <summary>
+        /// Saves the working data in the format of the file's extension: txt, csv, xml
+        /// (spreadsheet), or a picture of the data display (bmp, gif, png, emf).
+        /// </summary>
+        public void SaveWorkingTestData(string path)
+        {
+            if (bench.Console.State != States.Void)
+                throw new NlsException("Data cannot be saved while a test is running.");
+            if (workingData == null)
+                throw new NlsException("There is no test data to save.");
+            WriteData(path, workingData);
+        }
+
+        /// <summary>
+        /// Closes the data displays waiting for a running test's result.
+        /// </summary>
+        public void CloseTestResultEditor()
+        {
+            foreach (DataDisplay display in displays.ToArray())
+            {
+                if (display.Busy) display.Close();
+            }
+        }
+
+        /// <summary>
+        /// Stops following the console, closes the data displays and removes the soft keys.
+        /// </summary>
+        public void Dispose()
+        {
+            if (disposed) return;
+            disposed = true;
+            bench.Console.StateChanged -= new EventHandler(HandleConsoleStateChanged);
+            foreach (DataDisplay display in displays.ToArray())
+                display.Close();
+            if (itemizer != null) itemizer.Items = null;
+            if (singleKey != null) singleKey.Dispose();
+        }
+
+        /// <summary>
+        /// Runs the working setup.
+        /// </summary>
+        private void RunSingle(object sender, EventArgs e)
+        {
+            if (running || bench.Console.State != States.Void) return;
+            BeginReceiving();
+            try
+            {
+                bench.Console.Run();
+            }
+            catch (NlsException exception)
+            {
+                running = false;
+                if (receiver != null) receiver.Busy = false;
+                receiver = null;
+                Report(exception.NlsMessage);
+            }
+        }
+
+        /// <summary>
+        /// Marks a run as started and picks the display that receives it.
+        /// </summary>
+        private void BeginReceiving()
+        {
+            running = true;
+            if (multiDisplay)
+            {
+                receiver = OpenDisplay("Data Display " + (++displayCount));
+                receiver.Show();
+            }
+            else
+            {
+                // Without multi display the result goes to the base display if it is shown.
+                receiver = DataDisplayVisible ? baseDisplay : null;
+            }
+            if (receiver != null) receiver.Busy = true;
+            ui.ShowRunState("Running...");
+        }
+
+        /// <summary>
+        /// Passes the console's change, raised on its thread, to the UI thread.
+        /// </summary>
+        private void HandleConsoleStateChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!disposed && !ui.IsDisposed)
+                    ui.BeginInvoke(new MethodInvoker(UpdateState));
+            }
+            catch (InvalidOperationException)
+            {
+                // The screen went away meanwhile.
+            }
+        }
+
+        /// <summary>
+        /// Follows the console's state on the UI thread.
+        /// </summary>
+        private void UpdateState()
+        {
+            if (disposed) return;
+            States state = bench.Console.State;
+            if (state != States.Void && !running) BeginReceiving();
+            bool ended = (state == States.Void) && running;
+            string error = null;
+            if (ended) error = EndReceiving();
+
+            if (singleKey != null)
+            {
+                singleKey.Enabled = (state == States.Void);
+                // The panel reads the keys when they are set; setting them again shows the change.
+                MenuItem[] shown = itemizer.Items;
+                if (shown != null && Array.IndexOf(shown, singleKey) >= 0) itemizer.Items = shown;
+            }
+            EventHandler handler = StateChanged;
+            if (handler != null) handler(this, EventArgs.Empty);
+
+            if (error != null) Report(error);
+        }
+
+        /// <summary>
+        /// Takes the finished run's result as the working data and writes it where asked.
+        /// </summary>
+        /// <returns>The run's error message, or null.</returns>
+        private string EndReceiving()
+        {
+            running = false;
+            DataDisplay target = receiver;
+            receiver = null;
+            if (target != null) target.Busy = false;
+
+            string error = null;
+            ITestResult result = bench.Console.Result;
+            if (result != null)
+            {
+                workingData = result;
+                if (target != null && !target.IsDisposed) target.Result = result;
+                ui.ShowRunState(String.Format("Finished: {0} points measured.", result.Voltages.Length));
+                try
+                {
+                    AutoWrite(result);
+                }
+                catch (NlsException e)
+                {
+                    error = e.NlsMessage;
+                }
+            }
+            try
+            {
+                bench.Console.ThrowRuntimeException();
+            }
+            catch (NlsException e)
+            {
+                error = (error == null) ? e.NlsMessage : e.NlsMessage + "\r\n" + error;
+            }
+            return error;
+        }
+
+        /// <summary>
+        /// Shows an error on the test screen and, unless disabled, through the base message box.
+        /// </summary>
+        private void Report(string message)
+        {
+            ui.ShowRunState("Error: " + message);
+            if (messengerEnabled && baseMessageBox != null) baseMessageBox.Show(message);
+        }
+
+        /// <summary>
+        /// Writes a finished result as CSV to the auto export folder and the record folder, when on.
+        /// </summary>
+        private void AutoWrite(ITestResult result)
+        {
+            string name = result.Setup.Profile.Name + "_" + result.Time.ToString("yyyyMMdd_HHmmss", CultureInfo.InvariantCulture);
+            foreach (char c in Path.GetInvalidFileNameChars())
+                name = name.Replace(c, '_');
+            List<string> folders = new List<string>();
+            if (autoExport) folders.Add(exportFolder);
+            if (autoRecord) folders.Add(bench.RecordDirectory);
+            foreach (string folder in folders)
+            {
+                try
+                {
+                    Directory.CreateDirectory(folder);
+                }
+                catch (Exception e)
+                {
+                    throw new NlsException("The folder \"" + folder + "\" cannot be created.\r\n" + e.Message, e);
+                }
+                WriteData(Path.Combine(folder, name + ".csv"), result);
+            }
+        }
+
+        /// <summary>
+        /// Opens a data display owned by the main window and keeps track of it.
+        /// </summary>
+        private DataDisplay OpenDisplay(string caption)
+        {
+            DataDisplay display = new DataDisplay(caption, properties, relocatable);
+            display.Owner = Owner;
+            display.FormClosed += new FormClosedEventHandler(HandleDisplayClosed);
+            displays.Add(display);
+            return display;
+        }
+
+        /// <summary>
+        /// Forgets a closed data display.
+        /// </summary>
+        private void HandleDisplayClosed(object sender, FormClosedEventArgs e)
+        {
+            DataDisplay display = (DataDisplay)sender;
+            displays.Remove(display);
+            if (display == baseDisplay) baseDisplay = null;
+            if (display == receiver) receiver = null;
+        }
+
+        /// <summary>
+        /// Writes the result in the format of the file's extension.
+        /// </summary>
+        private void WriteData(string path, ITestResult data)
+        {
+            string extension = (Path.GetExtension(path) ?? String.Empty).ToLowerInvariant();
+            try
+            {
+                ImageFormat picture = (extension == ".bmp") ? ImageFormat.Bmp
+                    : (extension == ".gif") ? ImageFormat.Gif
+                    : (extension == ".png") ? ImageFormat.Png : null;
+                if (extension == ".txt" || extension == ".csv")
+                    WriteText(path, data, (extension == ".txt") ? '\t' : ',');
+                else if (extension == ".xml")
+                    WriteSpreadsheet(path, data);
+                else if (picture != null)
+                    WritePicture(path, data, picture);
+                else if (extension == ".emf")
+                    WriteMetafile(path, data);
+                else
+                    throw new NlsException("Data cannot be saved as \"" + extension + "\". Choose one of the listed file types.");
+            }
+            catch (Exception e) when (!(e is NlsException))
+            {
+                string reason = (extension == ".emf")
+                    ? "This platform cannot write the picture as an enhanced metafile."
+                    : "The data cannot be written to \"" + path + "\".";
+                throw new NlsException(reason + "\r\n" + e.Message, e);
+            }
+        }
+
+        /// <summary>
+        /// Writes a header line, then a line of V and I per point, split by the separator.
+        /// </summary>
+        private static void WriteText(string path, ITestResult data, char separator)
+        {
+            using (StreamWriter writer = new StreamWriter(path, false, Encoding.UTF8))
+            {
+                writer.WriteLine("V" + separator + "I");
+                for (int i = 0; i < data.Voltages.Length; i++)
+                {
+                    writer.WriteLine(data.Voltages[i].ToString("R", CultureInfo.InvariantCulture) + separator +
+                        data.Currents[i].ToString("R", CultureInfo.InvariantCulture));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes an XML spreadsheet (SpreadsheetML 2003): a header row, then a row per point.
+        /// </summary>
+        private static void WriteSpreadsheet(string path, ITestResult data)
+        {
+            const string ns = "urn:schemas-microsoft-com:office:spreadsheet";
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Indent = true;
+            using (XmlWriter writer = XmlWriter.Create(path, settings))
+            {
+                writer.WriteStartElement("", "Workbook", ns);
+                writer.WriteAttributeString("xmlns", "ss", null, ns);
+                writer.WriteStartElement("", "Worksheet", ns);
+                writer.WriteAttributeString("ss", "Name", ns, "Data");
+                writer.WriteStartElement("", "Table", ns);
+                WriteRow(writer, ns, "String", "V", "I");
+                for (int i = 0; i < data.Voltages.Length; i++)
+                {
+                    WriteRow(writer, ns, "Number", data.Voltages[i].ToString("R", CultureInfo.InvariantCulture),
+                        data.Currents[i].ToString("R", CultureInfo.InvariantCulture));
+                }
+                writer.WriteEndDocument();
+            }
+        }
+
+        /// <summary>
+        /// Writes a spreadsheet row of cells of the type.
+        /// </summary>
+        private static void WriteRow(XmlWriter writer, string ns, string type, params string[] cells)
+        {
+            writer.WriteStartElement("", "Row", ns);
+            foreach (string cell in cells)
+            {
+                writer.WriteStartElement("", "Cell", ns);
+                writer.WriteStartElement("", "Data", ns);
+                writer.WriteAttributeString("ss", "Type", ns, type);
+                writer.WriteString(cell);
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+            }
+            writer.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Draws the data display's plot into a bitmap and saves it in the format.
+        /// </summary>
+        private void WritePicture(string path, ITestResult data, ImageFormat format)
+        {
+            using (Bitmap picture = new Bitmap(pictureSize.Width, pictureSize.Height))
+            {
+                using (Graphics g = Graphics.FromImage(picture))
+                {
+                    DataDisplay.Draw(g, new Rectangle(Point.Empty, pictureSize), data, properties);
+                }
+                picture.Save(path, format);
+            }
+        }
+
+        /// <summary>
+        /// Draws the data display's plot into an enhanced metafile.
+        /// </summary>
+        private void WriteMetafile(string path, ITestResult data)
+        {
+            using (Bitmap reference = new Bitmap(1, 1))
+            using (Graphics referenceGraphics = Graphics.FromImage(reference))
+            {
+                IntPtr hdc = referenceGraphics.GetHdc();
+                try
+                {
+                    Rectangle area = new Rectangle(Point.Empty, pictureSize);
+                    using (Metafile picture = new Metafile(path, hdc, area, MetafileFrameUnit.Pixel, EmfType.EmfPlusDual))
+                    using (Graphics g = Graphics.FromImage(picture))
+                    {
+                        DataDisplay.Draw(g, area, data, properties);
+                    }
+                }
+                finally
+                {
+                    referenceGraphics.ReleaseHdc(hdc);
+                }
+            }
+            // Some platforms record nothing and leave an empty file instead of failing.
+            if (new FileInfo(path).Length == 0)
+            {
+                File.Delete(path);
+                throw new NotSupportedException("No metafile was recorded.");
+            }
+        }
+    }
+}

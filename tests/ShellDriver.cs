@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Agilent.B1500.StaShell;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Agilent.B1500.StaShell.Tests
+{
+    /// <summary>
+    /// Starts the real main window and shell as Main joins them, on the stand-in service in a new
+    /// data folder, and drives them through their menus, buttons and dialogs.
+    /// </summary>
+    internal sealed class ShellDriver : IDisposable
+    {
+        public readonly StaShellForm Form;
+        public readonly StaShell Shell;
+        public readonly string Data;
+        /// <summary>
+        /// Every modal dialog seen: caption and text.
+        /// </summary>
+        public readonly List<string> Dialogs = new List<string>();
+        private readonly System.Windows.Forms.Timer answering = new System.Windows.Forms.Timer();
+        private Func<Form, bool> answer = AnswerWith("OK");
+
+        public ShellDriver(string model = "AgB1500A", bool relocatable = false, string data = null, double timeout = 0, bool show = true)
+        {
+            Data = data ?? NewFolder();
+            Environment.SetEnvironmentVariable("INSTRUMENT_DATA", Data);
+            Environment.SetEnvironmentVariable("INSTRUMENT_MODEL", model);
+            IStaShellUI gui = Form = new StaShellForm();
+            gui.Relocatable = relocatable;
+            Shell = new StaShell(gui);
+            Shell.Timeout = TimeSpan.FromSeconds(timeout);
+            answering.Interval = 100;
+            answering.Tick += AnswerDialogs;
+            answering.Start();
+            if (show) Form.Show();
+        }
+
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "stashell-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// A dialog answer that presses the button with this text.
+        /// </summary>
+        public static Func<Form, bool> AnswerWith(string button)
+        {
+            return dialog =>
+            {
+                Button key = Find<Button>(dialog, b => b.Text.Replace("&", "") == button);
+                if (key == null) return false;
+                key.PerformClick();
+                return true;
+            };
+        }
+
+        /// <summary>
+        /// Sets how the next modal dialogs are answered (a handler returns true once it has closed one).
+        /// </summary>
+        public void Answer(Func<Form, bool> handler)
+        {
+            answer = handler;
+        }
+
+        private void AnswerDialogs(object sender, EventArgs e)
+        {
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+            {
+                string text = DialogText(dialog);
+                if (!Dialogs.Contains(text)) Dialogs.Add(text);
+                if (!answer(dialog)) dialog.DialogResult = DialogResult.Cancel;
+            }
+        }
+
+        private static string DialogText(Form dialog)
+        {
+            FieldInfo message = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            return dialog.Text + ": " + (message != null ? message.GetValue(dialog) : string.Join(" ", All<Control>(dialog).Select(c => c.Text)));
+        }
+
+        /// <summary>
+        /// Processes window events until the condition holds; fails after the time-out.
+        /// </summary>
+        public void Until(Func<bool> condition, double seconds = 15)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end) throw new TimeoutException("Condition not reached; dialogs: " + string.Join(" | ", Dialogs));
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        public void Pump(double seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        public static IEnumerable<T> All<T>(Control root) where T : Control
+        {
+            foreach (Control child in root.Controls)
+            {
+                if (child is T) yield return (T)child;
+                foreach (T inner in All<T>(child)) yield return inner;
+            }
+        }
+
+        public static T Find<T>(Control root, Func<T, bool> condition = null) where T : Control
+        {
+            return All<T>(root).FirstOrDefault(c => condition == null || condition(c));
+        }
+
+        /// <summary>
+        /// A menu item of the main menu, by the texts without their access keys.
+        /// </summary>
+        public MenuItem Menu(string top, string item)
+        {
+            MenuItem menu = Form.Menu.MenuItems.Cast<MenuItem>().First(m => m.Text.Replace("&", "") == top);
+            return menu.MenuItems.Cast<MenuItem>().First(m => m.Text.Replace("&", "").StartsWith(item));
+        }
+
+        /// <summary>
+        /// Opens a top menu as a user does, so its Popup handler sets its items.
+        /// </summary>
+        public void Popup(string top)
+        {
+            MenuItem menu = Form.Menu.MenuItems.Cast<MenuItem>().First(m => m.Text.Replace("&", "") == top);
+            typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { EventArgs.Empty });
+        }
+
+        public Button Button(string text)
+        {
+            return Find<Button>(Form, b => b.Visible && b.Text.Replace("&", "") == text);
+        }
+
+        /// <summary>
+        /// Opens a workspace from the selector, typing its name.
+        /// </summary>
+        public void OpenWorkspace(string name)
+        {
+            Until(() => Button("Open") != null);
+            Find<TextBox>(Form).Text = name;
+            Button("Open").PerformClick();
+            Until(() => Menu("File", "Close Workspace").Visible);
+        }
+
+        public void Dispose()
+        {
+            answering.Stop();
+            if (!Form.IsDisposed)
+            {
+                Answer(AnswerWith("OK"));
+                answering.Start();
+                ((IStaShellUI)Form).Exit();
+                answering.Stop();
+            }
+            Shell.Dispose();
+            Form.Dispose();
+        }
+    }
+}
