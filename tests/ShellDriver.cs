@@ -40,7 +40,14 @@ namespace Agilent.B1500.StaShell.Tests
             answering.Interval = 100;
             answering.Tick += AnswerDialogs;
             answering.Start();
-            if (show) Form.Show();
+            try
+            {
+                if (show) Form.Show();
+            }
+            catch (NullReferenceException) when (Form.IsDisposed)
+            {
+                // Mono's Show fails on a form that its Load listener closed; Application.Run does not.
+            }
         }
 
         public static string NewFolder()

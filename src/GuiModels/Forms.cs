@@ -7,10 +7,18 @@ using Agilent.B1500.Nls;
 namespace Agilent.B1500.GuiModels
 {
     /// <summary>
-    /// Base of the program's main window.
+    /// Base of the program's main window: a Close while the window is disabled closes it, as on
+    /// Windows; Mono would ignore the close message of a disabled window.
     /// </summary>
     public class AutoForm : Form
     {
+        private const int WM_CLOSE = 0x0010;
+
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == WM_CLOSE && !Enabled) Enabled = true;
+            base.WndProc(ref m);
+        }
     }
 
     /// <summary>

@@ -270,10 +270,22 @@ namespace Agilent.B1500.Test.Operation
             int[] kept = bench.MatrixConnections;
             if (kept != null)
                 Array.Copy(kept, connections, Math.Min(kept.Length, connections.Length));
-            using (MatrixDialog dialog = new MatrixDialog(connections))
+            using (SimpleDialog dialog = new SimpleDialog("Switching Matrix", true))
             {
-                if (dialog.ShowDialog(Owner) == DialogResult.OK)
-                    bench.MatrixConnections = dialog.Connections;
+                Panel body = new Panel();
+                NumericUpDown[] pins = new NumericUpDown[connections.Length];
+                for (int i = 0; i < pins.Length; i++)
+                {
+                    SimpleDialog.Place(body, SimpleDialog.Caption("SMU" + (i + 1)), 16, 16 + i * 32, 60);
+                    pins[i] = SimpleDialog.Place(body, new NumericUpDown(), 90, 14 + i * 32, 80);
+                    pins[i].Name = "SMU" + (i + 1);
+                    pins[i].Maximum = Int32.MaxValue;
+                    pins[i].Value = Math.Max(0, connections[i]);
+                }
+                SimpleDialog.Place(body, SimpleDialog.Caption("Pin 0: not connected"), 190, 16, 160);
+                dialog.AddBody(body);
+                if (dialog.ShowDialog(Owner) != DialogResult.OK) return;
+                bench.MatrixConnections = Array.ConvertAll(pins, delegate (NumericUpDown pin) { return (int)pin.Value; });
             }
         }
 
@@ -301,13 +313,24 @@ namespace Agilent.B1500.Test.Operation
         /// </summary>
         public void ShowAutoExportSetup()
         {
-            using (AutoExportDialog dialog = new AutoExportDialog(autoExport, exportFolder, autoRecord))
+            using (SimpleDialog dialog = new SimpleDialog("Auto Export Setup", true))
             {
+                Panel body = new Panel();
+                CheckBox export = SimpleDialog.Place(body, new CheckBox(), 16, 12, 320);
+                export.Text = "Auto export";
+                export.Checked = autoExport;
+                SimpleDialog.Place(body, SimpleDialog.Caption("Folder:"), 32, 44, 60);
+                TextBox folder = SimpleDialog.Place(body, new TextBox(), 92, 42, 250);
+                folder.Text = exportFolder;
+                CheckBox record = SimpleDialog.Place(body, new CheckBox(), 16, 84, 320);
+                record.Text = "Auto record in the workspace folder";
+                record.Checked = autoRecord;
+                dialog.AddBody(body);
                 if (dialog.ShowDialog(Owner) != DialogResult.OK) return;
-                exportFolder = dialog.ExportFolder;
+                exportFolder = folder.Text.Trim();
                 // Auto export needs a folder to write to.
-                autoExport = dialog.ExportOn && exportFolder.Length > 0;
-                autoRecord = dialog.RecordOn;
+                autoExport = export.Checked && exportFolder.Length > 0;
+                autoRecord = record.Checked;
             }
             if (autoExportIndicator != null) autoExportIndicator.On = autoExport;
             if (autoRecordIndicator != null) autoRecordIndicator.On = autoRecord;
@@ -546,7 +569,7 @@ namespace Agilent.B1500.Test.Operation
         {
             DataDisplay display = new DataDisplay(caption, properties, relocatable);
             display.Owner = Owner;
-            display.FormClosed += new FormClosedEventHandler(HandleDisplayClosed);
+            display.Disposed += new EventHandler(HandleDisplayClosed);
             displays.Add(display);
             return display;
         }
@@ -554,7 +577,7 @@ namespace Agilent.B1500.Test.Operation
         /// <summary>
         /// Forgets a closed data display.
         /// </summary>
-        private void HandleDisplayClosed(object sender, FormClosedEventArgs e)
+        private void HandleDisplayClosed(object sender, EventArgs e)
         {
             DataDisplay display = (DataDisplay)sender;
             displays.Remove(display);

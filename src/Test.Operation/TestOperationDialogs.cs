@@ -77,127 +77,6 @@ namespace Agilent.B1500.Test.Operation
     }
 
     /// <summary>
-    /// Edits the switching matrix pin each SMU is connected to.
-    /// </summary>
-    internal class MatrixDialog : SimpleDialog
-    {
-        /// <summary>
-        /// A pin box per SMU.
-        /// </summary>
-        private readonly NumericUpDown[] pins;
-
-        /// <summary>
-        /// Builds the dialog showing the connections.
-        /// </summary>
-        /// <param name="connections">The pin per SMU, 0 for none.</param>
-        public MatrixDialog(int[] connections) : base("Switching Matrix", true)
-        {
-            Panel body = new Panel();
-            pins = new NumericUpDown[connections.Length];
-            for (int i = 0; i < pins.Length; i++)
-            {
-                Place(body, Caption("SMU" + (i + 1)), 16, 16 + i * 32, 60);
-                pins[i] = Place(body, new NumericUpDown(), 90, 14 + i * 32, 80);
-                pins[i].Name = "SMU" + (i + 1);
-                pins[i].Maximum = Int32.MaxValue;
-                pins[i].Value = Math.Max(0, connections[i]);
-            }
-            Place(body, Caption("Pin 0: not connected"), 190, 16, 160);
-            AddBody(body);
-        }
-
-        /// <summary>
-        /// The pins as edited.
-        /// </summary>
-        public int[] Connections
-        {
-            get { return Array.ConvertAll(pins, delegate (NumericUpDown pin) { return (int)pin.Value; }); }
-        }
-    }
-
-    /// <summary>
-    /// Switches auto export and auto record.
-    /// </summary>
-    internal class AutoExportDialog : SimpleDialog
-    {
-        /// <summary>
-        /// The auto export switch.
-        /// </summary>
-        private readonly CheckBox export;
-
-        /// <summary>
-        /// The folder auto export writes to.
-        /// </summary>
-        private readonly TextBox folder;
-
-        /// <summary>
-        /// The auto record switch.
-        /// </summary>
-        private readonly CheckBox record;
-
-        /// <summary>
-        /// Builds the dialog showing the settings.
-        /// </summary>
-        public AutoExportDialog(bool exportOn, string exportFolder, bool recordOn) : base("Auto Export Setup", true)
-        {
-            Panel body = new Panel();
-            export = Place(body, new CheckBox(), 16, 12, 300);
-            export.Text = "Auto export";
-            export.Checked = exportOn;
-            Place(body, Caption("Folder:"), 32, 44, 60);
-            folder = Place(body, new TextBox(), 92, 42, 180);
-            folder.Text = exportFolder;
-            Button browse = Place(body, new Button(), 276, 40, 72);
-            browse.Text = "Browse...";
-            browse.Click += new EventHandler(Browse);
-            record = Place(body, new CheckBox(), 16, 84, 300);
-            record.Text = "Auto record";
-            record.Checked = recordOn;
-            AddBody(body);
-        }
-
-        /// <summary>
-        /// Whether auto export is checked.
-        /// </summary>
-        public bool ExportOn
-        {
-            get { return export.Checked; }
-        }
-
-        /// <summary>
-        /// The folder entered.
-        /// </summary>
-        public string ExportFolder
-        {
-            get { return folder.Text.Trim(); }
-        }
-
-        /// <summary>
-        /// Whether auto record is checked.
-        /// </summary>
-        public bool RecordOn
-        {
-            get { return record.Checked; }
-        }
-
-        /// <summary>
-        /// Lets the user pick the folder.
-        /// </summary>
-        private void Browse(object sender, EventArgs e)
-        {
-            using (FolderBrowserDialog dialog = new FolderBrowserDialog())
-            {
-                dialog.SelectedPath = folder.Text;
-                if (dialog.ShowDialog(this) == DialogResult.OK)
-                {
-                    folder.Text = dialog.SelectedPath;
-                    export.Checked = true;
-                }
-            }
-        }
-    }
-
-    /// <summary>
     /// Lists the open data displays to bring one to the front or close it.
     /// </summary>
     internal class DataDisplayListDialog : SimpleDialog
@@ -251,7 +130,9 @@ namespace Agilent.B1500.Test.Operation
         {
             int index = list.SelectedIndex;
             if (index < 0) return;
+            // A window behind a modal dialog may ignore Close; disposing it closes it anyway.
             displays[index].Close();
+            displays[index].Dispose();
             displays.RemoveAt(index);
             list.Items.RemoveAt(index);
             if (list.Items.Count > 0) list.SelectedIndex = Math.Min(index, list.Items.Count - 1);
