@@ -28,11 +28,14 @@ namespace Agilent.B1500.StaShell.Tests
         private readonly System.Windows.Forms.Timer answering = new System.Windows.Forms.Timer();
         private Func<Form, bool> answer = AnswerWith("OK");
 
-        public ShellDriver(string model = "AgB1500A", bool relocatable = false, string data = null, double timeout = 0, bool show = true)
+        public ShellDriver(string model = "AgB1500A", bool relocatable = false, string data = null, double timeout = 0,
+            bool show = true, string dutOhms = "1000", string autoCalSeconds = "1800")
         {
             Data = data ?? NewFolder();
             Environment.SetEnvironmentVariable("INSTRUMENT_DATA", Data);
             Environment.SetEnvironmentVariable("INSTRUMENT_MODEL", model);
+            Environment.SetEnvironmentVariable("INSTRUMENT_DUT_OHMS", dutOhms);
+            Environment.SetEnvironmentVariable("INSTRUMENT_AUTOCAL_SECONDS", autoCalSeconds);
             IStaShellUI gui = Form = new StaShellForm();
             gui.Relocatable = relocatable;
             Shell = new StaShell(gui);
@@ -72,6 +75,33 @@ namespace Agilent.B1500.StaShell.Tests
         }
 
         /// <summary>
+        /// A dialog answer that types the path into the first file dialog and accepts it, cancels
+        /// any later file dialog and presses OK on other dialogs.
+        /// </summary>
+        public static Func<Form, bool> AnswerFile(string path, Action<string> offered = null)
+        {
+            bool typed = false;
+            return dialog =>
+            {
+                ComboBox name = Find<ComboBox>(dialog, c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null) return AnswerWith("OK")(dialog);
+                if (typed) return AnswerWith("Cancel")(dialog);
+                typed = true;
+                if (offered != null) offered(name.Text);
+                name.Text = path;
+                return AnswerWith("Open")(dialog) || AnswerWith("Save")(dialog);
+            };
+        }
+
+        /// <summary>
+        /// A private field of the main window.
+        /// </summary>
+        public T Field<T>(string name)
+        {
+            return (T)typeof(StaShellForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+        }
+
+        /// <summary>
         /// Sets how the next modal dialogs are answered (a handler returns true once it has closed one).
         /// </summary>
         public void Answer(Func<Form, bool> handler)
@@ -79,14 +109,22 @@ namespace Agilent.B1500.StaShell.Tests
             answer = handler;
         }
 
+        /// <summary>
+        /// Answers the open modal dialogs. The answer is posted so that this tick has returned and
+        /// the timer runs again inside any dialog that the answer opens.
+        /// </summary>
         private void AnswerDialogs(object sender, EventArgs e)
         {
-            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+            Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+            if (dialog == null) return;
+            string text = DialogText(dialog);
+            if (!Dialogs.Contains(text)) Dialogs.Add(text);
+            answering.Stop();
+            dialog.BeginInvoke(new MethodInvoker(delegate
             {
-                string text = DialogText(dialog);
-                if (!Dialogs.Contains(text)) Dialogs.Add(text);
+                answering.Start();
                 if (!answer(dialog)) dialog.DialogResult = DialogResult.Cancel;
-            }
+            }));
         }
 
         private static string DialogText(Form dialog)
@@ -165,6 +203,16 @@ namespace Agilent.B1500.StaShell.Tests
             Find<TextBox>(Form).Text = name;
             Button("Open").PerformClick();
             Until(() => Menu("File", "Close Workspace").Visible);
+        }
+
+        /// <summary>
+        /// Runs the working setup with the Single soft key and waits for its end.
+        /// </summary>
+        public void Run()
+        {
+            Button("Single").PerformClick();
+            Until(() => !Button("Single").Enabled);
+            Until(() => Button("Single").Enabled);
         }
 
         public void Dispose()
