@@ -22,6 +22,7 @@ namespace Agilent.B1500.StaShell.Tests
                 Assert.True(driver.Form.Visible);
                 Assert.True(File.Exists(Path.Combine(driver.Data, "installation.log")));
                 Assert.Empty(driver.Dialogs);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is GuiModels.Copyright);
             }
         }
 

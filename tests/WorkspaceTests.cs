@@ -20,6 +20,7 @@ namespace Agilent.B1500.StaShell.Tests
                 Assert.True(driver.Menu("File", "Import Test Setup").Visible);
                 Assert.Contains(ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>(), p => p.Text == "Lab");
                 Assert.True(ShellDriver.Find<Control>(driver.Form, c => c.GetType().Name == "AdministrationUI").Visible);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Text == "Progress");
             }
         }
 
