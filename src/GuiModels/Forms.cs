@@ -93,11 +93,15 @@ namespace Agilent.B1500.GuiModels
             Controls.Add(label);
         }
 
-        protected override void OnShown(EventArgs e)
+        /// <summary>
+        /// Paints at once when shown: the shell logs on without processing window events meanwhile.
+        /// </summary>
+        protected override void SetVisibleCore(bool value)
         {
-            base.OnShown(e);
+            base.SetVisibleCore(value);
+            if (!value) return;
             label.Text = (Owner != null ? Owner.Text : string.Empty) + Environment.NewLine + Environment.NewLine + "Starting...";
-            Text = label.Text;
+            Application.DoEvents();
             Refresh();
         }
     }
