@@ -164,6 +164,45 @@ namespace Agilent.B1500.StaShell.Tests
             }
         }
 
+        [Fact]
+        public void ActivatingTheMainWindowDuringARunClosesTheDisplayReceivingIt()
+        {
+            using (ShellDriver driver = new ShellDriver())
+            {
+                driver.OpenWorkspace("Lab");
+                driver.Answer(ShellDriver.AnswerFile(LongSetup()));
+                driver.Menu("File", "Import").PerformClick();
+                driver.Button("Graph").PerformClick();
+                Form display = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Data Display");
+                driver.Button("Single").PerformClick();
+                typeof(Form).GetMethod("OnActivated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(driver.Form, new object[] { EventArgs.Empty });
+                Assert.True(display.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void AutoExportAndAutoRecordWriteEachFinishedRun()
+        {
+            using (ShellDriver driver = new ShellDriver())
+            {
+                driver.OpenWorkspace("Lab");
+                string folder = Path.Combine(ShellDriver.NewFolder(), "export");
+                driver.Answer(dialog =>
+                {
+                    foreach (CheckBox box in ShellDriver.All<CheckBox>(dialog)) box.Checked = true;
+                    ShellDriver.Find<TextBox>(dialog).Text = folder;
+                    return ShellDriver.AnswerWith("OK")(dialog);
+                });
+                typeof(StatusBar).GetMethod("OnPanelClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(ShellDriver.All<StatusBar>(driver.Form).Single(), new object[] { PanelClick(driver, "Auto Record") });
+                Assert.Contains("Auto Export: ON", ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>().Select(p => p.Text));
+                driver.Run();
+                Assert.Single(Directory.GetFiles(folder, "IV Sweep_*.csv"));
+                Assert.Single(Directory.GetFiles(Path.Combine(driver.Data, "Workspaces", "Lab", "Records"), "IV Sweep_*.csv"));
+            }
+        }
+
         internal static StatusBarPanelClickEventArgs PanelClick(ShellDriver driver, string label)
         {
             StatusBarPanel panel = ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>().First(p => p.Text.StartsWith(label));
