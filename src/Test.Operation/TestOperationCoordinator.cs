@@ -238,12 +238,12 @@ namespace Agilent.B1500.Test.Operation
         public void ChangeDataDisplayProperties()
         {
             DataDisplayProperties edited = properties.Clone();
-            using (SimpleDialog dialog = new SimpleDialog("Default Data Display Properties", true))
+            using (OperatorDialog dialog = NewDialog("Default Data Display Properties", 360, 320, true))
             {
                 PropertyGrid grid = new PropertyGrid();
                 grid.SelectedObject = edited;
-                dialog.AddBody(grid);
-                dialog.ClientSize = new Size(360, 320);
+                grid.Size = new Size(330, 260);
+                dialog.Body.Controls.Add(grid);
                 if (dialog.ShowDialog(Owner) != DialogResult.OK) return;
             }
             properties = edited;
@@ -270,20 +270,20 @@ namespace Agilent.B1500.Test.Operation
             int[] kept = bench.MatrixConnections;
             if (kept != null)
                 Array.Copy(kept, connections, Math.Min(kept.Length, connections.Length));
-            using (SimpleDialog dialog = new SimpleDialog("Switching Matrix", true))
+            using (OperatorDialog dialog = NewDialog("Switching Matrix", 280, 240, true))
             {
-                Panel body = new Panel();
+                OperatorDialog.Add(dialog.Body, new Label(), "Pin of each SMU (0: not connected):");
                 NumericUpDown[] pins = new NumericUpDown[connections.Length];
                 for (int i = 0; i < pins.Length; i++)
                 {
-                    SimpleDialog.Place(body, SimpleDialog.Caption("SMU" + (i + 1)), 16, 16 + i * 32, 60);
-                    pins[i] = SimpleDialog.Place(body, new NumericUpDown(), 90, 14 + i * 32, 80);
+                    FlowLayoutPanel row = OperatorDialog.Add(dialog.Body, new FlowLayoutPanel(), string.Empty);
+                    OperatorDialog.Add(row, new Label(), "SMU" + (i + 1));
+                    pins[i] = new NumericUpDown();
                     pins[i].Name = "SMU" + (i + 1);
                     pins[i].Maximum = Int32.MaxValue;
                     pins[i].Value = Math.Max(0, connections[i]);
+                    row.Controls.Add(pins[i]);
                 }
-                SimpleDialog.Place(body, SimpleDialog.Caption("Pin 0: not connected"), 190, 16, 160);
-                dialog.AddBody(body);
                 if (dialog.ShowDialog(Owner) != DialogResult.OK) return;
                 bench.MatrixConnections = Array.ConvertAll(pins, delegate (NumericUpDown pin) { return (int)pin.Value; });
             }
@@ -296,14 +296,15 @@ namespace Agilent.B1500.Test.Operation
         {
             ITestSetup setup = bench.Fixtures.Working.Setup;
             if (setup == null) return;
-            using (SimpleDialog dialog = new SimpleDialog("About This Test", false))
+            using (OperatorDialog dialog = NewDialog("About This Test", 360, 240, false))
             {
-                TextBox text = new TextBox();
+                TextBox text = OperatorDialog.Add(dialog.Body, new TextBox(),
+                    setup.Profile.Name + "\r\n\r\n" + setup.Profile.Description + "\r\n\r\n" + TestOperationUI.DescribeSweep(setup));
+                text.AutoSize = false;
                 text.Multiline = true;
                 text.ReadOnly = true;
                 text.ScrollBars = ScrollBars.Vertical;
-                text.Text = setup.Profile.Name + "\r\n\r\n" + setup.Profile.Description + "\r\n\r\n" + TestOperationUI.DescribeSweep(setup);
-                dialog.AddBody(text);
+                text.Size = new Size(330, 180);
                 dialog.ShowDialog(Owner);
             }
         }
@@ -313,19 +314,16 @@ namespace Agilent.B1500.Test.Operation
         /// </summary>
         public void ShowAutoExportSetup()
         {
-            using (SimpleDialog dialog = new SimpleDialog("Auto Export Setup", true))
+            using (OperatorDialog dialog = NewDialog("Auto Export Setup", 360, 200, true))
             {
-                Panel body = new Panel();
-                CheckBox export = SimpleDialog.Place(body, new CheckBox(), 16, 12, 320);
-                export.Text = "Auto export";
+                CheckBox export = OperatorDialog.Add(dialog.Body, new CheckBox(), "Auto export");
                 export.Checked = autoExport;
-                SimpleDialog.Place(body, SimpleDialog.Caption("Folder:"), 32, 44, 60);
-                TextBox folder = SimpleDialog.Place(body, new TextBox(), 92, 42, 250);
-                folder.Text = exportFolder;
-                CheckBox record = SimpleDialog.Place(body, new CheckBox(), 16, 84, 320);
-                record.Text = "Auto record in the workspace folder";
+                OperatorDialog.Add(dialog.Body, new Label(), "Folder:");
+                TextBox folder = OperatorDialog.Add(dialog.Body, new TextBox(), exportFolder);
+                folder.AutoSize = false;
+                folder.Width = 320;
+                CheckBox record = OperatorDialog.Add(dialog.Body, new CheckBox(), "Auto record in the workspace folder");
                 record.Checked = autoRecord;
-                dialog.AddBody(body);
                 if (dialog.ShowDialog(Owner) != DialogResult.OK) return;
                 exportFolder = folder.Text.Trim();
                 // Auto export needs a folder to write to.
@@ -334,6 +332,17 @@ namespace Agilent.B1500.Test.Operation
             }
             if (autoExportIndicator != null) autoExportIndicator.On = autoExport;
             if (autoRecordIndicator != null) autoRecordIndicator.On = autoRecord;
+        }
+
+        /// <summary>
+        /// A dialog of the test operation with OK and, when cancellable, Cancel.
+        /// </summary>
+        private static OperatorDialog NewDialog(string caption, int width, int height, bool cancellable)
+        {
+            OperatorDialog dialog = new OperatorDialog(caption, width, height);
+            if (cancellable) dialog.AddButton("Cancel", DialogResult.Cancel);
+            dialog.AcceptButton = dialog.AddButton("OK", cancellable ? DialogResult.OK : DialogResult.Cancel);
+            return dialog;
         }
 
         /// <summary>
