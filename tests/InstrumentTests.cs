@@ -94,6 +94,26 @@ namespace Agilent.B1500.StaShell.Tests
         }
 
         [Fact]
+        public void TheZeroCancelPanelOpensTheCalibrationOnItsPageAndShowsTheState()
+        {
+            using (ShellDriver driver = new ShellDriver())
+            {
+                driver.OpenWorkspace("Lab");
+                string page = null;
+                driver.Answer(dialog =>
+                {
+                    page = ShellDriver.Find<TabControl>(dialog).SelectedTab.Text;
+                    ShellDriver.Find<CheckBox>(dialog, c => c.Text == "SMU Zero Cancel").Checked = true;
+                    return ShellDriver.AnswerWith("Close")(dialog);
+                });
+                typeof(StatusBar).GetMethod("OnPanelClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(ShellDriver.All<StatusBar>(driver.Form).Single(), new object[] { TestOperationTests.PanelClick(driver, "Zero Cancel") });
+                Assert.Equal("SMU Zero Cancel", page);
+                Assert.Contains("Zero Cancel: ON", ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>().Select(p => p.Text));
+            }
+        }
+
+        [Fact]
         public void TheAutoCalibrationDialogAppearsOnceAndCalibrates()
         {
             using (ShellDriver driver = new ShellDriver(autoCalSeconds: "0.5"))

@@ -128,6 +128,12 @@ namespace Agilent.B1500.StaShell.Tests
                     Assert.True(picture.Width > 0);
                 }
                 Assert.Empty(driver.Dialogs.Where(d => d.StartsWith("Error:")));
+
+                // An enhanced metafile is written where the platform can, else its error is shown.
+                string emf = Path.Combine(folder, "data.emf");
+                driver.Answer(ShellDriver.AnswerFile(emf));
+                driver.Menu("File", "Save Data").PerformClick();
+                Assert.True(File.Exists(emf) ? new FileInfo(emf).Length > 0 : driver.Dialogs.Any(d => d.StartsWith("Error:") && d.Contains("metafile")));
             }
         }
 
