@@ -57,8 +57,10 @@ namespace Agilent.B1500.StaShell.Tests
             }
         }
 
-        [Fact]
-        public void OpenDirectlyStartsTheLastWorkspaceWithoutTheSelectorOnce()
+        /// <summary>
+        /// A data folder whose workspace "Lab" was opened with "open directly next time" ticked.
+        /// </summary>
+        private static string OpenLabDirectlyNextTime()
         {
             string data = ShellDriver.NewFolder();
             using (ShellDriver driver = new ShellDriver(data: data))
@@ -67,6 +69,13 @@ namespace Agilent.B1500.StaShell.Tests
                 ShellDriver.Find<CheckBox>(driver.Form).Checked = true;
                 driver.OpenWorkspace("Lab");
             }
+            return data;
+        }
+
+        [Fact]
+        public void OpenDirectlyStartsTheLastWorkspaceWithoutTheSelectorOnce()
+        {
+            string data = OpenLabDirectlyNextTime();
             using (ShellDriver driver = new ShellDriver(data: data))
             {
                 driver.Until(() => driver.Menu("File", "Close Workspace").Visible);
@@ -83,13 +92,7 @@ namespace Agilent.B1500.StaShell.Tests
         [Fact]
         public void AWorkspaceThatFailsToLoadShowsTheErrorClosesAndFallsBackToTheSelector()
         {
-            string data = ShellDriver.NewFolder();
-            using (ShellDriver driver = new ShellDriver(data: data))
-            {
-                driver.Until(() => driver.Button("Open") != null);
-                ShellDriver.Find<CheckBox>(driver.Form).Checked = true;
-                driver.OpenWorkspace("Lab");
-            }
+            string data = OpenLabDirectlyNextTime();
             File.WriteAllText(Path.Combine(data, "Workspaces", "Lab", "WorkingSetup.xml"), "garbage");
             using (ShellDriver driver = new ShellDriver(data: data))
             {

@@ -29,7 +29,6 @@ namespace Agilent.B1500.GuiModels.Applications
     {
         private readonly StatusBarPanel panel;
         private readonly string label;
-        private bool on;
 
         public Indicator(StatusBarPanel panel, string label)
         {
@@ -43,12 +42,7 @@ namespace Agilent.B1500.GuiModels.Applications
         /// </summary>
         public bool On
         {
-            get { return on; }
-            set
-            {
-                on = value;
-                panel.Text = label + (value ? ": ON" : ": OFF");
-            }
+            set { panel.Text = label + (value ? ": ON" : ": OFF"); }
         }
     }
 
