@@ -746,7 +746,10 @@ namespace Agilent.B1500.StaShell
 
         private void menuFileCloseWorkspace_Click(object sender, EventArgs e)
         {
-            closingWorkspace(this, e);
+            // Mono runs a shortcut's Click without its menu's Popup, which sets whether the item is enabled.
+            menuFile_Popup(menuFile, e);
+            if (menuFileCloseWorkspace.Enabled)
+                closingWorkspace(this, e);
         }
 
         /// <summary>

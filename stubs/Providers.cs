@@ -69,13 +69,23 @@ namespace Agilent.B1500.Session
         }
     }
 
-    public class ConfigurationServiceProvider
+    /// <summary>
+    /// A provider of the service's functions.
+    /// </summary>
+    public abstract class ServiceProvider
     {
-        private readonly InstrumentService service;
+        private protected readonly InstrumentService service;
 
-        internal ConfigurationServiceProvider(InstrumentService service)
+        internal ServiceProvider(InstrumentService service)
         {
             this.service = service;
+        }
+    }
+
+    public class ConfigurationServiceProvider : ServiceProvider
+    {
+        internal ConfigurationServiceProvider(InstrumentService service) : base(service)
+        {
         }
 
         public IConfiguration Configuration
@@ -84,13 +94,10 @@ namespace Agilent.B1500.Session
         }
     }
 
-    public class LoggingServiceProvider
+    public class LoggingServiceProvider : ServiceProvider
     {
-        private readonly InstrumentService service;
-
-        internal LoggingServiceProvider(InstrumentService service)
+        internal LoggingServiceProvider(InstrumentService service) : base(service)
         {
-            this.service = service;
         }
 
         public ILogWriter CreateLogWriter()
@@ -104,13 +111,10 @@ namespace Agilent.B1500.Session
         }
     }
 
-    public class WorkspaceServiceProvider
+    public class WorkspaceServiceProvider : ServiceProvider
     {
-        private readonly InstrumentService service;
-
-        internal WorkspaceServiceProvider(InstrumentService service)
+        internal WorkspaceServiceProvider(InstrumentService service) : base(service)
         {
-            this.service = service;
         }
 
         public IWorkspaceManagement CreateWorkspaceManagement()
@@ -119,13 +123,10 @@ namespace Agilent.B1500.Session
         }
     }
 
-    public class TestBenchServiceProvider
+    public class TestBenchServiceProvider : ServiceProvider
     {
-        private readonly InstrumentService service;
-
-        internal TestBenchServiceProvider(InstrumentService service)
+        internal TestBenchServiceProvider(InstrumentService service) : base(service)
         {
-            this.service = service;
         }
 
         /// <summary>

@@ -213,7 +213,8 @@ namespace Agilent.B1500.Session
             bool clamped = false;
             for (int k = 0; k < count; k++)
             {
-                double v = setup.Start + direction * k * setup.Step;
+                // The forced voltage, at the 1 uV resolution the instrument reports.
+                double v = Math.Round(setup.Start + direction * k * setup.Step, 6);
                 double i = v / service.DutOhms;
                 if (Math.Abs(i) > setup.Compliance)
                 {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Agilent.B1500.StaShell.Tests
 {
     /// <summary>
-    /// Instrument operators: standby, configuration, calibration, auto calibration, models (issue 6).
+    /// Instrument operators: standby, configuration, calibration, auto calibration, models.
     /// </summary>
     public class InstrumentTests
     {
@@ -33,7 +33,7 @@ namespace Agilent.B1500.StaShell.Tests
                 driver.Answer(Press("Standby", "Standby ON"));
                 driver.Button("Standby").PerformClick();
                 Assert.StartsWith("Standby OFF and", driver.Menu("File", "Standby OFF and E").Text);
-                Assert.Contains("Standby: ON", ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>().Select(p => p.Text));
+                Assert.Contains("Standby: ON", driver.StatusPanels);
 
                 driver.Answer(ShellDriver.AnswerWith("Cancel"));
                 driver.Menu("File", "Standby OFF and E").PerformClick();
@@ -106,10 +106,9 @@ namespace Agilent.B1500.StaShell.Tests
                     ShellDriver.Find<CheckBox>(dialog, c => c.Text == "SMU Zero Cancel").Checked = true;
                     return ShellDriver.AnswerWith("Close")(dialog);
                 });
-                typeof(StatusBar).GetMethod("OnPanelClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(ShellDriver.All<StatusBar>(driver.Form).Single(), new object[] { TestOperationTests.PanelClick(driver, "Zero Cancel") });
+                driver.ClickPanel("Zero Cancel");
                 Assert.Equal("SMU Zero Cancel", page);
-                Assert.Contains("Zero Cancel: ON", ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>().Select(p => p.Text));
+                Assert.Contains("Zero Cancel: ON", driver.StatusPanels);
             }
         }
 
@@ -151,10 +150,18 @@ namespace Agilent.B1500.StaShell.Tests
                 Assert.Equal(matrix, driver.Button("Matrix") != null);
                 driver.Answer(ShellDriver.AnswerWith("Close"));
                 driver.Button("Calib").PerformClick();
-                driver.Answer(ShellDriver.AnswerWith("OK"));
-                driver.Menu("Help", "About This Instrument").PerformClick();
                 Assert.Contains(driver.Dialogs, d => d.StartsWith("Calibration:"));
-                Assert.Contains(driver.Dialogs, d => d.StartsWith("About This Instrument:") && d.Contains("Model: " + model));
+            }
+        }
+
+        [Fact]
+        public void AboutThisInstrumentShowsTheModelAndTheServiceLog()
+        {
+            using (ShellDriver driver = new ShellDriver("Ag4155C"))
+            {
+                driver.OpenWorkspace("Lab");
+                driver.Menu("Help", "About This Instrument").PerformClick();
+                Assert.Contains(driver.Dialogs, d => d.StartsWith("About This Instrument:") && d.Contains("Model: Ag4155C") && d.Contains("Workspace opened: Lab"));
             }
         }
     }

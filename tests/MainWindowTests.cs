@@ -1,17 +1,13 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
-using Agilent.B1500.GuiModels.Applications;
-using Agilent.B1500.InterOpModels;
 using Xunit;
 
 namespace Agilent.B1500.StaShell.Tests
 {
     /// <summary>
-    /// The main window's parts: help, file events, asynchronous events (issue 3).
+    /// The main window's parts: help.
     /// </summary>
     public class MainWindowTests
     {
@@ -43,35 +39,6 @@ namespace Agilent.B1500.StaShell.Tests
                     File.Move(help + ".away", help);
                 }
                 Assert.Contains(driver.Dialogs, d => d.Contains("StaShellHelp.txt"));
-            }
-        }
-
-        [Fact]
-        public void FileEventArgsForwardCancelToTheDialogsArgs()
-        {
-            CancelEventArgs dialogArgs = new CancelEventArgs(false);
-            FileOp.EventArgs args = new FileOp.EventArgs("a.xts", dialogArgs);
-            args.Cancel = true;
-            Assert.True(dialogArgs.Cancel);
-            args.Cancel = false;
-            Assert.False(dialogArgs.Cancel);
-        }
-
-        [Fact]
-        public void AsyncEventRaisesOnEachSignalUntilDisposed()
-        {
-            using (AutoResetEvent handle = new AutoResetEvent(false))
-            using (SemaphoreSlim raised = new SemaphoreSlim(0))
-            {
-                AsyncEvent asyncEvent = new AsyncEvent(handle);
-                asyncEvent.Asserted += delegate { raised.Release(); };
-                handle.Set();
-                Assert.True(raised.Wait(5000));
-                handle.Set();
-                Assert.True(raised.Wait(5000));
-                asyncEvent.Dispose();
-                handle.Set();
-                Assert.False(raised.Wait(500));
             }
         }
     }

@@ -47,9 +47,10 @@ namespace Agilent.B1500.StaShell.Tests
             {
                 if (show) Form.Show();
             }
-            catch (NullReferenceException) when (Form.IsDisposed)
+            catch (NullReferenceException)
             {
                 // Mono's Show fails on a form that its Load listener closed; Application.Run does not.
+                if (!Form.IsDisposed) throw;
             }
         }
 
@@ -187,6 +188,34 @@ namespace Agilent.B1500.StaShell.Tests
         {
             MenuItem menu = Form.Menu.MenuItems.Cast<MenuItem>().First(m => m.Text.Replace("&", "") == top);
             typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Presses a shortcut key as the main window receives it.
+        /// </summary>
+        public void Shortcut(Keys keys)
+        {
+            Message message = Message.Create(Form.Handle, 0x0100, (IntPtr)(keys & Keys.KeyCode), IntPtr.Zero);
+            typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { message, keys });
+        }
+
+        /// <summary>
+        /// The texts of the status bar's panels.
+        /// </summary>
+        public string[] StatusPanels
+        {
+            get { return All<StatusBar>(Form).Single().Panels.Cast<StatusBarPanel>().Select(p => p.Text).ToArray(); }
+        }
+
+        /// <summary>
+        /// Clicks the status bar's panel whose text starts with the label.
+        /// </summary>
+        public void ClickPanel(string label)
+        {
+            StatusBar bar = All<StatusBar>(Form).Single();
+            StatusBarPanel panel = bar.Panels.Cast<StatusBarPanel>().First(p => p.Text.StartsWith(label));
+            typeof(StatusBar).GetMethod("OnPanelClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(bar, new object[] { new StatusBarPanelClickEventArgs(panel, MouseButtons.Left, 1, 0, 0) });
         }
 
         public Button Button(string text)

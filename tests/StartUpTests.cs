@@ -8,7 +8,7 @@ using Xunit;
 namespace Agilent.B1500.StaShell.Tests
 {
     /// <summary>
-    /// Start-up and log-on (issue 2).
+    /// Start-up and log-on.
     /// </summary>
     public class StartUpTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Agilent.B1500.StaShell.Tests
 {
     /// <summary>
-    /// Test operation: run, test setups, data and data displays (issue 5).
+    /// Test operation: run, test setups, data and data displays.
     /// </summary>
     public class TestOperationTests
     {
@@ -83,15 +83,24 @@ namespace Agilent.B1500.StaShell.Tests
 
                 driver.Answer(ShellDriver.AnswerFile(LongSetup()));
                 driver.Menu("File", "Import").PerformClick();
-                driver.Button("Single").PerformClick();
+                Button idleKey = driver.Button("Single");
+                idleKey.PerformClick();
                 driver.Until(() => !driver.Button("Single").Enabled);
+                Assert.True(idleKey.IsDisposed);
+
+                // Ctrl+W is refused as the greyed menu item is.
+                driver.Answer(ShellDriver.AnswerWith("OK"));
+                driver.Shortcut(Keys.Control | Keys.W);
+                driver.Pump(0.3);
+                Assert.True(driver.Menu("File", "Close Workspace").Visible);
+                Assert.False(driver.Button("Single").Enabled);
+
                 driver.Popup("File");
                 Assert.False(driver.Menu("File", "Exit").Enabled);
                 Assert.False(driver.Menu("File", "Close Workspace").Enabled);
                 Assert.False(driver.Menu("File", "Import").Enabled);
                 Assert.False(driver.Menu("File", "Save Data").Enabled);
 
-                driver.Answer(ShellDriver.AnswerWith("OK"));
                 int shown = driver.Dialogs.Count;
                 driver.Form.Close();
                 Assert.False(driver.Form.IsDisposed);
@@ -105,6 +114,12 @@ namespace Agilent.B1500.StaShell.Tests
             }
         }
 
+        private static void SaveData(ShellDriver driver, string path)
+        {
+            driver.Answer(ShellDriver.AnswerFile(path));
+            driver.Menu("File", "Save Data").PerformClick();
+        }
+
         [Fact]
         public void SaveDataWritesEachFormat()
         {
@@ -113,27 +128,29 @@ namespace Agilent.B1500.StaShell.Tests
                 driver.OpenWorkspace("Lab");
                 driver.Run();
                 string folder = ShellDriver.NewFolder();
-                foreach (string name in new[] { "data.txt", "data.csv", "data.xml", "data.png" })
-                {
-                    driver.Answer(ShellDriver.AnswerFile(Path.Combine(folder, name)));
-                    driver.Menu("File", "Save Data").PerformClick();
-                }
-                string[] text = File.ReadAllLines(Path.Combine(folder, "data.txt"));
+                foreach (string name in new[] { "data.csv", "data.xml", "data.png", "data.emf" })
+                    SaveData(driver, Path.Combine(folder, name));
+                Assert.DoesNotContain(driver.Dialogs, d => d.StartsWith("Error:"));
+                string[] text = File.ReadAllLines(Path.Combine(folder, "data.csv"));
                 Assert.Equal(12, text.Length);
-                Assert.Equal(new[] { "1", "0.001" }, text[11].Split('\t').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)));
-                Assert.Contains("0.5,0.0005", File.ReadAllText(Path.Combine(folder, "data.csv")));
+                Assert.StartsWith("0.3,", text[4]);
+                Assert.Equal("1,0.001", text[11]);
                 Assert.Contains("Workbook", File.ReadAllText(Path.Combine(folder, "data.xml")));
                 using (Image picture = Image.FromFile(Path.Combine(folder, "data.png")))
                 {
-                    Assert.True(picture.Width > 0);
+                    Assert.Equal(new Size(640, 480), picture.Size);
                 }
-                Assert.Empty(driver.Dialogs.Where(d => d.StartsWith("Error:")));
 
-                // An enhanced metafile is written where the platform can, else its error is shown.
-                string emf = Path.Combine(folder, "data.emf");
-                driver.Answer(ShellDriver.AnswerFile(emf));
-                driver.Menu("File", "Save Data").PerformClick();
-                Assert.True(File.Exists(emf) ? new FileInfo(emf).Length > 0 : driver.Dialogs.Any(d => d.StartsWith("Error:") && d.Contains("metafile")));
+                // The metafile: a header with the picture's bounds, a stretched bitmap of the picture, the end.
+                byte[] emf = File.ReadAllBytes(Path.Combine(folder, "data.emf"));
+                Assert.Equal(0x464D4520, BitConverter.ToInt32(emf, 40));
+                Assert.Equal(new[] { 0, 0, 639, 479 }, Enumerable.Range(0, 4).Select(i => BitConverter.ToInt32(emf, 8 + 4 * i)));
+                Assert.Equal(emf.Length, BitConverter.ToInt32(emf, 48));
+                int[] types = new int[3];
+                for (int record = 0, offset = 0; record < 3; record++, offset += BitConverter.ToInt32(emf, offset + 4))
+                    types[record] = BitConverter.ToInt32(emf, offset);
+                Assert.Equal(new[] { 1, 81, 14 }, types);
+                Assert.Equal(14, BitConverter.ToInt32(emf, emf.Length - 20));
             }
         }
 
@@ -162,9 +179,7 @@ namespace Agilent.B1500.StaShell.Tests
                 Assert.True(driver.Menu("Data Display", "Show Data Display").Checked);
 
                 // Multi display: each run opens another display.
-                ShellDriver.All<StatusBar>(driver.Form).Single();
-                typeof(StatusBar).GetMethod("OnPanelClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(ShellDriver.All<StatusBar>(driver.Form).Single(), new object[] { PanelClick(driver, "Multi Display") });
+                driver.ClickPanel("Multi Display");
                 driver.Run();
                 Assert.Equal(2, Application.OpenForms.Cast<Form>().Count(f => f.Text.StartsWith("Data Display")));
             }
@@ -200,19 +215,105 @@ namespace Agilent.B1500.StaShell.Tests
                     ShellDriver.Find<TextBox>(dialog).Text = folder;
                     return ShellDriver.AnswerWith("OK")(dialog);
                 });
-                typeof(StatusBar).GetMethod("OnPanelClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(ShellDriver.All<StatusBar>(driver.Form).Single(), new object[] { PanelClick(driver, "Auto Record") });
-                Assert.Contains("Auto Export: ON", ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>().Select(p => p.Text));
+                driver.ClickPanel("Auto Record");
+                Assert.Contains("Auto Export: ON", driver.StatusPanels);
+                // Two runs that finish within one second leave a file each.
+                driver.Until(() => DateTime.Now.Millisecond < 100);
                 driver.Run();
-                Assert.Single(Directory.GetFiles(folder, "IV Sweep_*.csv"));
-                Assert.Single(Directory.GetFiles(Path.Combine(driver.Data, "Workspaces", "Lab", "Records"), "IV Sweep_*.csv"));
+                driver.Run();
+                Assert.Equal(2, Directory.GetFiles(folder, "IV Sweep_*.csv").Length);
+                Assert.Equal(2, Directory.GetFiles(Path.Combine(driver.Data, "Workspaces", "Lab", "Records"), "IV Sweep_*.csv").Length);
             }
         }
 
-        internal static StatusBarPanelClickEventArgs PanelClick(ShellDriver driver, string label)
+        /// <summary>
+        /// Replaces the field's text by typing the characters as its window receives them.
+        /// </summary>
+        private static void Type(NumericUpDown field, string text)
         {
-            StatusBarPanel panel = ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>().First(p => p.Text.StartsWith(label));
-            return new StatusBarPanelClickEventArgs(panel, MouseButtons.Left, 1, 0, 0);
+            TextBox box = ShellDriver.Find<TextBox>(field);
+            box.SelectAll();
+            foreach (char c in text)
+            {
+                typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(box, new object[] { Message.Create(box.Handle, 0x0102, (IntPtr)c, IntPtr.Zero) });
+            }
+        }
+
+        [Fact]
+        public void TheMatrixPinsTypedInTheDialogAreKept()
+        {
+            using (ShellDriver driver = new ShellDriver())
+            {
+                driver.OpenWorkspace("Lab");
+                driver.Answer(dialog =>
+                {
+                    Type(ShellDriver.Find<NumericUpDown>(dialog, n => n.Name == "SMU1"), "3");
+                    Type(ShellDriver.Find<NumericUpDown>(dialog, n => n.Name == "SMU2"), "12");
+                    return ShellDriver.AnswerWith("OK")(dialog);
+                });
+                driver.Button("Matrix").PerformClick();
+                decimal[] pins = null;
+                driver.Answer(dialog =>
+                {
+                    pins = ShellDriver.All<NumericUpDown>(dialog).Select(n => n.Value).ToArray();
+                    return ShellDriver.AnswerWith("Cancel")(dialog);
+                });
+                driver.Button("Matrix").PerformClick();
+                Assert.Equal(new decimal[] { 3, 12, 0, 0 }, pins);
+            }
+        }
+
+        [Fact]
+        public void AboutThisTestShowsTheWorkingSetup()
+        {
+            using (ShellDriver driver = new ShellDriver())
+            {
+                driver.OpenWorkspace("Lab");
+                driver.Menu("Help", "About This Test").PerformClick();
+                Assert.Contains(driver.Dialogs, d => d.StartsWith("About This Test:") && d.Contains("IV Sweep"));
+            }
+        }
+
+        [Fact]
+        public void ManageDataDisplayClosesTheSelectedDisplay()
+        {
+            using (ShellDriver driver = new ShellDriver())
+            {
+                driver.OpenWorkspace("Lab");
+                driver.Button("Graph").PerformClick();
+                Form display = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Data Display");
+                driver.Answer(dialog => ShellDriver.AnswerWith("Close")(dialog) && ShellDriver.AnswerWith("OK")(dialog));
+                driver.Menu("Data Display", "Manage").PerformClick();
+                Assert.True(display.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void TheDataDisplayPropertiesChangeWhatIsDrawn()
+        {
+            using (ShellDriver driver = new ShellDriver())
+            {
+                driver.OpenWorkspace("Lab");
+                driver.Run();
+                driver.Answer(dialog =>
+                {
+                    Test.Operation.DataDisplayProperties edited = (Test.Operation.DataDisplayProperties)ShellDriver.Find<PropertyGrid>(dialog).SelectedObject;
+                    edited.LineColor = Color.Red;
+                    edited.Grid = false;
+                    return ShellDriver.AnswerWith("OK")(dialog);
+                });
+                driver.Menu("Data Display", "Default Data Display Properties").PerformClick();
+                string path = Path.Combine(ShellDriver.NewFolder(), "data.png");
+                SaveData(driver, path);
+                using (Bitmap picture = new Bitmap(path))
+                {
+                    Color[] colors = Enumerable.Range(0, 640 * 480).Select(i => picture.GetPixel(i % 640, i / 640)).Distinct().ToArray();
+                    Assert.Contains(Color.Red.ToArgb(), colors.Select(c => c.ToArgb()));
+                    Assert.DoesNotContain(Color.LightGray.ToArgb(), colors.Select(c => c.ToArgb()));
+                    Assert.DoesNotContain(Color.Blue.ToArgb(), colors.Select(c => c.ToArgb()));
+                }
+            }
         }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 namespace Agilent.B1500.StaShell.Tests
 {
     /// <summary>
-    /// Workspace selector, batch start, close and switch (issue 4).
+    /// Workspace selector, batch start, close and switch.
     /// </summary>
     public class WorkspaceTests
     {
@@ -21,6 +21,19 @@ namespace Agilent.B1500.StaShell.Tests
                 Assert.Contains(ShellDriver.All<StatusBar>(driver.Form).Single().Panels.Cast<StatusBarPanel>(), p => p.Text == "Lab");
                 Assert.True(ShellDriver.Find<Control>(driver.Form, c => c.GetType().Name == "AdministrationUI").Visible);
                 Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Text == "Progress");
+            }
+        }
+
+        [Fact]
+        public void EnterInTheSelectorOpensTheWorkspace()
+        {
+            using (ShellDriver driver = new ShellDriver())
+            {
+                driver.Until(() => driver.Button("Open") != null);
+                ShellDriver.Find<TextBox>(driver.Form).Text = "Lab";
+                typeof(Control).GetMethod("OnKeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(driver.Form, new object[] { new KeyPressEventArgs('\r') });
+                driver.Until(() => driver.Menu("File", "Close Workspace").Visible);
             }
         }
 

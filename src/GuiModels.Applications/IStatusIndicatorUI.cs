@@ -85,7 +85,6 @@ namespace Agilent.B1500.GuiModels.Applications
 
         public string WorkspaceName
         {
-            get { return panel.Text; }
             set { panel.Text = value; }
         }
     }

@@ -51,25 +51,21 @@ namespace Agilent.B1500.GuiModels
     public class DefaultMessenger : IMessenger
     {
         private readonly Form owner;
-        private readonly bool synchronous;
 
         /// <param name="owner">The form the message boxes belong to.</param>
-        /// <param name="synchronous">From another thread, wait until the user has closed the message.</param>
+        /// <param name="synchronous">True: from another thread, wait until the user has closed the message.</param>
         public DefaultMessenger(Form owner, bool synchronous)
         {
             this.owner = owner;
-            this.synchronous = synchronous;
         }
 
         public void Notify(Exception e)
         {
             MethodInvoker show = delegate { new MessageDialog(owner).Notify(e); };
-            if (!owner.InvokeRequired)
-                show();
-            else if (synchronous)
+            if (owner.InvokeRequired)
                 owner.Invoke(show);
             else
-                owner.BeginInvoke(show);
+                show();
         }
     }
 
@@ -142,7 +138,12 @@ namespace Agilent.B1500.GuiModels
                 viewer = new Form();
                 viewer.Size = new Size(600, 500);
                 viewer.StartPosition = FormStartPosition.CenterParent;
-                viewer.Controls.Add(new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Dock = DockStyle.Fill });
+                TextBox box = new TextBox();
+                box.Multiline = true;
+                box.ReadOnly = true;
+                box.ScrollBars = ScrollBars.Vertical;
+                box.Dock = DockStyle.Fill;
+                viewer.Controls.Add(box);
                 if (parent != null && !parent.IsDisposed) viewer.Owner = parent;
             }
             viewer.Text = "Help" + (parent != null ? " - " + parent.Text : string.Empty);

@@ -9,11 +9,6 @@ namespace Agilent.B1500.GuiModels
     public interface IItemizer
     {
         /// <summary>
-        /// The page shown, from 1.
-        /// </summary>
-        int CurrentPage { get; set; }
-
-        /// <summary>
         /// The keys; pressing one performs its Click. Null for none.
         /// </summary>
         MenuItem[] Items { get; set; }

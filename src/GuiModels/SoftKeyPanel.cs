@@ -15,9 +15,11 @@ namespace Agilent.B1500.GuiModels
         private int currentPage = 1;
         private MenuItem[] items;
 
+        /// <summary>
+        /// The page shown, from 1.
+        /// </summary>
         public int CurrentPage
         {
-            get { return currentPage; }
             set
             {
                 currentPage = value;
@@ -51,7 +53,8 @@ namespace Agilent.B1500.GuiModels
                 BeginInvoke(new MethodInvoker(LayoutKeys));
                 return;
             }
-            Controls.Clear();
+            // Disposing a key removes it from the panel and frees its window.
+            while (Controls.Count > 0) Controls[0].Dispose();
             if (items == null) return;
             int perPage = Math.Max(1, Height / keyHeight);
             int first = (Math.Max(1, currentPage) - 1) * perPage;

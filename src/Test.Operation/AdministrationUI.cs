@@ -38,7 +38,7 @@ namespace Agilent.B1500.Test.Operation
         /// <summary>
         /// Whether the switching matrix button is shown.
         /// </summary>
-        bool MatrixButtonVisible { get; set; }
+        bool MatrixButtonVisible { set; }
     }
 
     /// <summary>
@@ -50,12 +50,6 @@ namespace Agilent.B1500.Test.Operation
         /// The switching matrix button.
         /// </summary>
         private readonly Button matrixButton;
-
-        /// <summary>
-        /// The state set through MatrixButtonVisible, kept apart from the button's Visible,
-        /// which reads false while this control is hidden.
-        /// </summary>
-        private bool matrixButtonVisible = true;
 
         /// <summary>
         /// Builds the buttons, top to bottom.
@@ -88,12 +82,7 @@ namespace Agilent.B1500.Test.Operation
         /// <see cref="IAdministrationUI.MatrixButtonVisible"/>
         public bool MatrixButtonVisible
         {
-            get { return matrixButtonVisible; }
-            set
-            {
-                matrixButtonVisible = value;
-                matrixButton.Visible = value;
-            }
+            set { matrixButton.Visible = value; }
         }
 
         /// <summary>

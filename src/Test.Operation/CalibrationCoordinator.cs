@@ -41,45 +41,69 @@ namespace Agilent.B1500.Test.Operation
         /// </summary>
         public ICalibrationCoordinator Create(IConfiguration configuration)
         {
-            ICalibration calibration = ModelFamilyProvider.Find(configuration);
+            ICalibration calibration = new CalibrationProviderSet().Create(configuration);
             return (calibration == null) ? null : new CalibrationCoordinator(calibration);
         }
     }
 
     /// <summary>
-    /// A model family: its models and the configuration interface its calibration comes from.
-    /// The provider sets try the families in order and the first that gives a calibration wins.
+    /// Finds the calibration of the instrument's model family. The providers are tried in order
+    /// and the first that gives a calibration wins; null for an unsupported model, or a
+    /// configuration of the wrong interface.
     /// </summary>
-    internal class ModelFamilyProvider
+    internal class CalibrationProviderSet
     {
-        private static readonly ModelFamilyProvider[] providers = new ModelFamilyProvider[]
-        {
-            new ModelFamilyProvider(c => (c as IAgB1500AConfiguration)?.Calibration,
-                SpaModel.AgB1500A, SpaModel.AgB1505A),
-            new ModelFamilyProvider(c => (c as IAg415xConfiguration)?.Calibration,
-                SpaModel.Ag4155B, SpaModel.Ag4155C, SpaModel.Ag4156B, SpaModel.Ag4156C)
-        };
+        private static readonly ICalibrationProvider[] providers =
+            new ICalibrationProvider[] {
+                new AgB1500ACalibrationProvider(),
+                new Ag415xCalibrationProvider() };
 
-        private readonly Func<IConfiguration, ICalibration> calibrationOf;
-        private readonly SpaModel[] models;
-
-        private ModelFamilyProvider(Func<IConfiguration, ICalibration> calibrationOf, params SpaModel[] models)
-        {
-            this.calibrationOf = calibrationOf;
-            this.models = models;
-        }
-
-        /// <summary>
-        /// The configuration's calibration from the first family of its model whose interface the
-        /// configuration implements; null for an unsupported model or configuration.
-        /// </summary>
-        public static ICalibration Find(IConfiguration configuration)
+        public ICalibration Create(IConfiguration configuration)
         {
             SpaModel model = configuration.QuerySpaModel();
-            foreach (ModelFamilyProvider provider in providers)
+            foreach (ICalibrationProvider provider in providers)
             {
-                ICalibration calibration = (Array.IndexOf(provider.models, model) >= 0) ? provider.calibrationOf(configuration) : null;
+                ICalibration calibration = provider.Create(model, configuration);
                 if (calibration != null) return calibration;
+            }
+            return null;
+        }
+    }
+
+    internal interface ICalibrationProvider
+    {
+        ICalibration Create(SpaModel model, IConfiguration configuration);
+    }
+
+    internal class AgB1500ACalibrationProvider : ICalibrationProvider
+    {
+        public ICalibration Create(SpaModel model, IConfiguration configuration)
+        {
+            switch (model)
+            {
+                case SpaModel.AgB1500A:
+                case SpaModel.AgB1505A:
+                    IAgB1500AConfiguration AgB1500AConfig = configuration as IAgB1500AConfiguration;
+                    if (AgB1500AConfig == null) return null;
+                    return AgB1500AConfig.Calibration;
+            }
+            return null;
+        }
+    }
+
+    internal class Ag415xCalibrationProvider : ICalibrationProvider
+    {
+        public ICalibration Create(SpaModel model, IConfiguration configuration)
+        {
+            switch (model)
+            {
+                case SpaModel.Ag4155B:
+                case SpaModel.Ag4155C:
+                case SpaModel.Ag4156B:
+                case SpaModel.Ag4156C:
+                    IAg415xConfiguration Ag415xConfig = configuration as IAg415xConfiguration;
+                    if (Ag415xConfig == null) return null;
+                    return Ag415xConfig.Calibration;
             }
             return null;
         }
@@ -88,14 +112,13 @@ namespace Agilent.B1500.Test.Operation
     /// <summary>
     /// A dialog with a calibration page and an SMU zero cancel page.
     /// </summary>
-    internal class CalibrationCoordinator : ICalibrationCoordinator
+    internal class CalibrationCoordinator : OperatorDialogCoordinator, ICalibrationCoordinator
     {
         private readonly ICalibration calibration;
         private SmuZeroCancelIndicator indicator;
         private bool operable = true;
         private bool noteVisible;
 
-        private OperatorDialog dialog;
         private Button calibrate;
         private Label status;
         private CheckBox automatic;
@@ -136,14 +159,6 @@ namespace Agilent.B1500.Test.Operation
         }
 
         /// <summary>
-        /// Closes an open dialog.
-        /// </summary>
-        public void Dispose()
-        {
-            if (dialog != null) dialog.Close();
-        }
-
-        /// <summary>
         /// Shows the dialog on the page of the index.
         /// </summary>
         private void Show(int page)
@@ -175,19 +190,10 @@ namespace Agilent.B1500.Test.Operation
 
                 d.AddButton("Close", DialogResult.Cancel);
                 tabs.SelectedIndex = page;
-                dialog = d;
-                Apply();
                 poll.Interval = 250;
                 poll.Tick += delegate { Apply(); };
                 poll.Start();
-                try
-                {
-                    d.ShowModal(null);
-                }
-                finally
-                {
-                    dialog = null;
-                }
+                ShowModal(d, null);
             }
         }
 
@@ -203,7 +209,7 @@ namespace Agilent.B1500.Test.Operation
         /// <summary>
         /// Shows the locks, the note and the calibration state on the open dialog.
         /// </summary>
-        private void Apply()
+        protected override void Apply()
         {
             if (dialog == null) return;
             bool calibrating = calibration.Calibrating;

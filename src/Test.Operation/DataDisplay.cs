@@ -93,11 +93,10 @@ namespace Agilent.B1500.Test.Operation
         public bool Busy { get; set; }
 
         /// <summary>
-        /// The properties drawn with; setting redraws.
+        /// The properties to draw with; setting redraws.
         /// </summary>
         public DataDisplayProperties Properties
         {
-            get { return properties; }
             set
             {
                 properties = value;
@@ -106,11 +105,10 @@ namespace Agilent.B1500.Test.Operation
         }
 
         /// <summary>
-        /// The result shown; setting shows it.
+        /// The result to show; setting shows it.
         /// </summary>
         public ITestResult Result
         {
-            get { return result; }
             set
             {
                 result = value;

@@ -56,7 +56,7 @@ namespace Agilent.B1500.Test.Operation
         /// </summary>
         public IOnlineConfigurationCoordinator Create(IConfiguration configuration, ILogReader logReader)
         {
-            if (ModelFamilyProvider.Find(configuration) == null) return null;
+            if (new CalibrationProviderSet().Create(configuration) == null) return null;
             return new OnlineConfigurationCoordinator(configuration, logReader);
         }
     }
@@ -64,7 +64,7 @@ namespace Agilent.B1500.Test.Operation
     /// <summary>
     /// The configuration editor (the standby group of the modules) and the main-frame information.
     /// </summary>
-    internal class OnlineConfigurationCoordinator : IOnlineConfigurationCoordinator, IItemizing
+    internal class OnlineConfigurationCoordinator : OperatorDialogCoordinator, IOnlineConfigurationCoordinator, IItemizing
     {
         private readonly IConfiguration configuration;
         private readonly ILogReader logReader;
@@ -73,7 +73,6 @@ namespace Agilent.B1500.Test.Operation
         private bool groupOperable = true;
         private bool noteVisible;
 
-        private OperatorDialog dialog;
         private List<CheckBox> groupBoxes;
         private Button okButton;
         private Label note;
@@ -110,17 +109,8 @@ namespace Agilent.B1500.Test.Operation
                 note = OperatorDialog.Add(d.Body, new Label(), "The standby group can't be changed while standby is on.");
                 okButton = d.AddButton("OK", DialogResult.OK);
                 d.AddButton("Cancel", DialogResult.Cancel);
-                dialog = d;
-                Apply();
-                try
-                {
-                    if (d.ShowModal(itemizer) == DialogResult.OK && operable && groupOperable)
-                        SaveStandbyGroup(group);
-                }
-                finally
-                {
-                    dialog = null;
-                }
+                if (ShowModal(d, itemizer) == DialogResult.OK && operable && groupOperable)
+                    SaveStandbyGroup(group);
             }
         }
 
@@ -134,13 +124,8 @@ namespace Agilent.B1500.Test.Operation
                 OperatorDialog.Add(d.Body, new Label(), "Model: " + configuration.QuerySpaModel());
                 OperatorDialog.Add(d.Body, new Label(), "Modules: " + string.Join(", ", configuration.Modules));
                 OperatorDialog.Add(d.Body, new Label(), "Log:");
-                TextBox log = OperatorDialog.Add(d.Body, new TextBox(), string.Empty);
-                log.AutoSize = false;
-                log.Multiline = true;
-                log.ReadOnly = true;
-                log.ScrollBars = ScrollBars.Both;
-                log.Size = new Size(450, 220);
-                log.Lines = logReader.Read().Select(record => record.Message).ToArray();
+                OperatorDialog.AddText(d.Body, string.Join(Environment.NewLine, logReader.Read().Select(record => record.Message)),
+                    ScrollBars.Both, new Size(450, 220));
                 d.AddButton("OK", DialogResult.Cancel);
                 d.ShowModal(itemizer);
             }
@@ -166,17 +151,9 @@ namespace Agilent.B1500.Test.Operation
         }
 
         /// <summary>
-        /// Closes an open editor.
-        /// </summary>
-        public void Dispose()
-        {
-            if (dialog != null) dialog.Close();
-        }
-
-        /// <summary>
         /// Shows the locks and the note on the open editor.
         /// </summary>
-        private void Apply()
+        protected override void Apply()
         {
             if (dialog == null) return;
             foreach (CheckBox box in groupBoxes) box.Enabled = operable && groupOperable;
@@ -265,6 +242,20 @@ namespace Agilent.B1500.Test.Operation
         }
 
         /// <summary>
+        /// Adds a read-only multiline text box of the size showing the text to the parent.
+        /// </summary>
+        public static TextBox AddText(Control parent, string text, ScrollBars scrollBars, Size size)
+        {
+            TextBox box = Add(parent, new TextBox(), text);
+            box.AutoSize = false;
+            box.Multiline = true;
+            box.ReadOnly = true;
+            box.ScrollBars = scrollBars;
+            box.Size = size;
+            return box;
+        }
+
+        /// <summary>
         /// Adds a button to the row; a Cancel result also answers the Esc key.
         /// </summary>
         public Button AddButton(string text, DialogResult result)
@@ -277,13 +268,12 @@ namespace Agilent.B1500.Test.Operation
 
         /// <summary>
         /// Shows the dialog modally; with an itemizer, puts the dialog's keys on it meanwhile and
-        /// restores its previous keys and page afterwards.
+        /// restores its previous keys afterwards.
         /// </summary>
         public DialogResult ShowModal(IItemizer itemizer)
         {
             if (itemizer == null) return ShowDialog();
             MenuItem[] items = itemizer.Items;
-            int page = itemizer.CurrentPage;
             this.itemizer = itemizer;
             RefreshKeys();
             try
@@ -294,7 +284,6 @@ namespace Agilent.B1500.Test.Operation
             {
                 this.itemizer = null;
                 itemizer.Items = items;
-                itemizer.CurrentPage = page;
             }
         }
 
@@ -307,7 +296,6 @@ namespace Agilent.B1500.Test.Operation
             List<MenuItem> keys = new List<MenuItem>();
             CollectKeys(this, keys);
             itemizer.Items = keys.ToArray();
-            itemizer.CurrentPage = 1;
         }
 
         private static void CollectKeys(Control parent, List<MenuItem> keys)
@@ -323,6 +311,48 @@ namespace Agilent.B1500.Test.Operation
                 }
                 CollectKeys(control, keys);
             }
+        }
+    }
+
+    /// <summary>
+    /// An instrument operator with a dialog: while the dialog is shown, Apply shows the operator's
+    /// state on it; disposing the operator closes the dialog.
+    /// </summary>
+    internal abstract class OperatorDialogCoordinator : IDisposable
+    {
+        /// <summary>
+        /// The dialog shown, or null.
+        /// </summary>
+        protected OperatorDialog dialog;
+
+        /// <summary>
+        /// Shows the dialog modally, with its keys on the itemizer when one is given.
+        /// </summary>
+        protected DialogResult ShowModal(OperatorDialog shown, IItemizer itemizer)
+        {
+            dialog = shown;
+            Apply();
+            try
+            {
+                return shown.ShowModal(itemizer);
+            }
+            finally
+            {
+                dialog = null;
+            }
+        }
+
+        /// <summary>
+        /// Shows the operator's state on the open dialog; does nothing while none is shown.
+        /// </summary>
+        protected abstract void Apply();
+
+        /// <summary>
+        /// Closes an open dialog.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            if (dialog != null) dialog.Close();
         }
     }
 }

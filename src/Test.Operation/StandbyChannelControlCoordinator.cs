@@ -48,7 +48,7 @@ namespace Agilent.B1500.Test.Operation
         /// </summary>
         public IStandbyChannelControlCoordinator Create(IConfiguration configuration)
         {
-            if (ModelFamilyProvider.Find(configuration) == null) return null;
+            if (new CalibrationProviderSet().Create(configuration) == null) return null;
             return new StandbyChannelControlCoordinator(configuration);
         }
     }
@@ -56,7 +56,7 @@ namespace Agilent.B1500.Test.Operation
     /// <summary>
     /// A dialog with the standby group and a button switching standby.
     /// </summary>
-    internal class StandbyChannelControlCoordinator : IStandbyChannelControlCoordinator, IItemizing
+    internal class StandbyChannelControlCoordinator : OperatorDialogCoordinator, IStandbyChannelControlCoordinator, IItemizing
     {
         private readonly IConfiguration configuration;
         private SpaModel model;
@@ -64,7 +64,6 @@ namespace Agilent.B1500.Test.Operation
         private IItemizer itemizer;
         private bool operable = true;
 
-        private OperatorDialog dialog;
         private Label stateLabel;
         private Button switchButton;
 
@@ -74,7 +73,6 @@ namespace Agilent.B1500.Test.Operation
         public StandbyChannelControlCoordinator(IConfiguration configuration)
         {
             this.configuration = configuration;
-            this.model = configuration.QuerySpaModel();
         }
 
         public StandbyStates State
@@ -115,25 +113,16 @@ namespace Agilent.B1500.Test.Operation
                 switchButton = OperatorDialog.Add(d.Body, new Button(), string.Empty);
                 switchButton.Click += delegate { Switch(State == StandbyStates.On ? StandbyStates.Off : StandbyStates.On); };
                 d.AddButton("Close", DialogResult.Cancel);
-                dialog = d;
-                Apply();
-                try
-                {
-                    d.ShowModal(itemizer);
-                }
-                finally
-                {
-                    dialog = null;
-                }
+                ShowModal(d, itemizer);
             }
         }
 
         /// <summary>
         /// Closes an open dialog and switches standby off when it is on.
         /// </summary>
-        public void Dispose()
+        public override void Dispose()
         {
-            if (dialog != null) dialog.Close();
+            base.Dispose();
             if (State != StandbyStates.Off) Switch(StandbyStates.Off);
         }
 
@@ -152,7 +141,7 @@ namespace Agilent.B1500.Test.Operation
         /// <summary>
         /// Shows the state and the lock on the open dialog.
         /// </summary>
-        private void Apply()
+        protected override void Apply()
         {
             if (dialog == null) return;
             bool on = State == StandbyStates.On;

@@ -29,7 +29,6 @@ namespace Agilent.B1500.Test.Operation
 
         private readonly ITestBench bench;
         private readonly TestOperationUI ui;
-        private readonly ITestOperationConfiguration configuration;
 
         /// <summary>
         /// True for sizable data display windows, false for fixed tool windows.
@@ -89,7 +88,6 @@ namespace Agilent.B1500.Test.Operation
                 throw new ArgumentNullException();
             this.bench = bench;
             this.ui = ui;
-            this.configuration = configuration;
             this.relocatable = relocatable;
 
             indicator.PerformStepEvents("Reading the working test setup...");
@@ -265,7 +263,6 @@ namespace Agilent.B1500.Test.Operation
         /// </summary>
         public void ShowMatrixOperation()
         {
-            if (!configuration.MatrixSupported) return;
             int[] connections = new int[4];
             int[] kept = bench.MatrixConnections;
             if (kept != null)
@@ -273,19 +270,38 @@ namespace Agilent.B1500.Test.Operation
             using (OperatorDialog dialog = NewDialog("Switching Matrix", 280, 240, true))
             {
                 OperatorDialog.Add(dialog.Body, new Label(), "Pin of each SMU (0: not connected):");
-                NumericUpDown[] pins = new NumericUpDown[connections.Length];
+                PinField[] pins = new PinField[connections.Length];
                 for (int i = 0; i < pins.Length; i++)
                 {
                     FlowLayoutPanel row = OperatorDialog.Add(dialog.Body, new FlowLayoutPanel(), string.Empty);
                     OperatorDialog.Add(row, new Label(), "SMU" + (i + 1));
-                    pins[i] = new NumericUpDown();
+                    pins[i] = new PinField();
                     pins[i].Name = "SMU" + (i + 1);
                     pins[i].Maximum = Int32.MaxValue;
                     pins[i].Value = Math.Max(0, connections[i]);
                     row.Controls.Add(pins[i]);
                 }
                 if (dialog.ShowDialog(Owner) != DialogResult.OK) return;
-                bench.MatrixConnections = Array.ConvertAll(pins, delegate (NumericUpDown pin) { return (int)pin.Value; });
+                bench.MatrixConnections = Array.ConvertAll(pins, delegate (PinField pin) { return pin.Pin; });
+            }
+        }
+
+        /// <summary>
+        /// A pin field of the matrix dialog.
+        /// </summary>
+        private class PinField : NumericUpDown
+        {
+            /// <summary>
+            /// The pin the user typed: the typed text is committed first, since Mono may not have
+            /// committed it to Value yet.
+            /// </summary>
+            public int Pin
+            {
+                get
+                {
+                    ValidateEditText();
+                    return (int)Value;
+                }
             }
         }
 
@@ -298,13 +314,9 @@ namespace Agilent.B1500.Test.Operation
             if (setup == null) return;
             using (OperatorDialog dialog = NewDialog("About This Test", 360, 240, false))
             {
-                TextBox text = OperatorDialog.Add(dialog.Body, new TextBox(),
-                    setup.Profile.Name + "\r\n\r\n" + setup.Profile.Description + "\r\n\r\n" + TestOperationUI.DescribeSweep(setup));
-                text.AutoSize = false;
-                text.Multiline = true;
-                text.ReadOnly = true;
-                text.ScrollBars = ScrollBars.Vertical;
-                text.Size = new Size(330, 180);
+                OperatorDialog.AddText(dialog.Body,
+                    setup.Profile.Name + "\r\n\r\n" + setup.Profile.Description + "\r\n\r\n" + TestOperationUI.DescribeSweep(setup),
+                    ScrollBars.Vertical, new Size(330, 180));
                 dialog.ShowDialog(Owner);
             }
         }
@@ -355,9 +367,9 @@ namespace Agilent.B1500.Test.Operation
             {
                 setup = TestSetup.Load(path);
             }
-            catch (Exception e) when (!(e is NlsException))
+            catch (Exception e)
             {
-                throw new NlsException("\"" + path + "\" cannot be read as a test setup.\r\n" + e.Message, e);
+                throw Wrap(e, "\"" + path + "\" cannot be read as a test setup.");
             }
             bench.Fixtures.Working.Setup = setup;
             ui.ShowSetup(setup);
@@ -374,9 +386,9 @@ namespace Agilent.B1500.Test.Operation
             {
                 setup.Save(path);
             }
-            catch (Exception e) when (!(e is NlsException))
+            catch (Exception e)
             {
-                throw new NlsException("The test setup cannot be written to \"" + path + "\".\r\n" + e.Message, e);
+                throw Wrap(e, "The test setup cannot be written to \"" + path + "\".");
             }
         }
 
@@ -567,7 +579,11 @@ namespace Agilent.B1500.Test.Operation
                 {
                     throw new NlsException("The folder \"" + folder + "\" cannot be created.\r\n" + e.Message, e);
                 }
-                WriteData(Path.Combine(folder, name + ".csv"), result);
+                // Runs that finish within the same second each keep their own file.
+                string file = Path.Combine(folder, name + ".csv");
+                for (int n = 2; File.Exists(file); n++)
+                    file = Path.Combine(folder, name + "_" + n + ".csv");
+                WriteData(file, result);
             }
         }
 
@@ -616,13 +632,19 @@ namespace Agilent.B1500.Test.Operation
                 else
                     throw new NlsException("Data cannot be saved as \"" + extension + "\". Choose one of the listed file types.");
             }
-            catch (Exception e) when (!(e is NlsException))
+            catch (Exception e)
             {
-                string reason = (extension == ".emf")
-                    ? "This platform cannot write the picture as an enhanced metafile."
-                    : "The data cannot be written to \"" + path + "\".";
-                throw new NlsException(reason + "\r\n" + e.Message, e);
+                throw Wrap(e, "The data cannot be written to \"" + path + "\".");
             }
+        }
+
+        /// <summary>
+        /// The error as an NlsException: an NlsException as it is, any other with the reason before its message.
+        /// </summary>
+        private static NlsException Wrap(Exception e, string reason)
+        {
+            NlsException nls = e as NlsException;
+            return (nls != null) ? nls : new NlsException(reason + "\r\n" + e.Message, e);
         }
 
         /// <summary>
@@ -689,45 +711,77 @@ namespace Agilent.B1500.Test.Operation
         /// </summary>
         private void WritePicture(string path, ITestResult data, ImageFormat format)
         {
-            using (Bitmap picture = new Bitmap(pictureSize.Width, pictureSize.Height))
+            using (Bitmap picture = DrawPicture(data))
             {
-                using (Graphics g = Graphics.FromImage(picture))
-                {
-                    DataDisplay.Draw(g, new Rectangle(Point.Empty, pictureSize), data, properties);
-                }
                 picture.Save(path, format);
             }
         }
 
         /// <summary>
-        /// Draws the data display's plot into an enhanced metafile.
+        /// The data display's plot of the data in a bitmap of the picture size.
+        /// </summary>
+        private Bitmap DrawPicture(ITestResult data)
+        {
+            Bitmap picture = new Bitmap(pictureSize.Width, pictureSize.Height);
+            using (Graphics g = Graphics.FromImage(picture))
+            {
+                DataDisplay.Draw(g, new Rectangle(Point.Empty, pictureSize), data, properties);
+            }
+            return picture;
+        }
+
+        /// <summary>
+        /// Writes the picture that WritePicture draws as an enhanced metafile: the header record,
+        /// one EMR_STRETCHDIBITS record holding the picture as a device-independent bitmap, and
+        /// the end-of-file record.
         /// </summary>
         private void WriteMetafile(string path, ITestResult data)
         {
-            using (Bitmap reference = new Bitmap(1, 1))
-            using (Graphics referenceGraphics = Graphics.FromImage(reference))
+            byte[] bitmap;
+            float dpi;
+            using (Bitmap picture = DrawPicture(data))
+            using (MemoryStream stream = new MemoryStream())
             {
-                IntPtr hdc = referenceGraphics.GetHdc();
-                try
-                {
-                    Rectangle area = new Rectangle(Point.Empty, pictureSize);
-                    using (Metafile picture = new Metafile(path, hdc, area, MetafileFrameUnit.Pixel, EmfType.EmfPlusDual))
-                    using (Graphics g = Graphics.FromImage(picture))
-                    {
-                        DataDisplay.Draw(g, area, data, properties);
-                    }
-                }
-                finally
-                {
-                    referenceGraphics.ReleaseHdc(hdc);
-                }
+                picture.Save(stream, ImageFormat.Bmp);
+                bitmap = stream.ToArray();
+                dpi = picture.HorizontalResolution;
             }
-            // Some platforms record nothing and leave an empty file instead of failing.
-            if (new FileInfo(path).Length == 0)
+            // A bitmap file is a 14-byte file header, then the bitmap info and the bits; the header
+            // tells where the bits start.
+            int bitsOffset = BitConverter.ToInt32(bitmap, 10);
+            int dibSize = bitmap.Length - 14;
+            int padding = (4 - dibSize % 4) % 4;
+            const int headerSize = 88, blitFieldsSize = 80, endSize = 20;
+            int blitSize = blitFieldsSize + dibSize + padding;
+            int width = pictureSize.Width, height = pictureSize.Height;
+            // The frame in 0.01 mm and the reference device in mm, at the picture's resolution.
+            int frameWidth = (int)Math.Round(width * 2540 / dpi), frameHeight = (int)Math.Round(height * 2540 / dpi);
+            using (BinaryWriter writer = new BinaryWriter(File.Create(path)))
             {
-                File.Delete(path);
-                throw new NotSupportedException("No metafile was recorded.");
+                // EMR_HEADER: bounds, frame, " EMF", version 1.0, file size, 3 records, 1 handle,
+                // no description or palette, the device's size in pixels and millimeters.
+                WriteIntegers(writer, 1, headerSize, 0, 0, width - 1, height - 1, 0, 0, frameWidth - 1, frameHeight - 1,
+                    0x464D4520, 0x10000, headerSize + blitSize + endSize, 3, 1, 0, 0, 0,
+                    width, height, (frameWidth + 50) / 100, (frameHeight + 50) / 100);
+                // EMR_STRETCHDIBITS: bounds, destination, source, the bitmap info and bits that follow,
+                // DIB_RGB_COLORS, SRCCOPY, destination size.
+                WriteIntegers(writer, 81, blitSize, 0, 0, width - 1, height - 1, 0, 0, 0, 0, width, height,
+                    blitFieldsSize, bitsOffset - 14, blitFieldsSize + bitsOffset - 14, bitmap.Length - bitsOffset,
+                    0, 0x00CC0020, width, height);
+                writer.Write(bitmap, 14, dibSize);
+                writer.Write(new byte[padding]);
+                // EMR_EOF: no palette.
+                WriteIntegers(writer, 14, endSize, 0, 16, endSize);
             }
+        }
+
+        /// <summary>
+        /// Writes the values as 32-bit little-endian integers.
+        /// </summary>
+        private static void WriteIntegers(BinaryWriter writer, params int[] values)
+        {
+            foreach (int value in values)
+                writer.Write(value);
         }
     }
 }

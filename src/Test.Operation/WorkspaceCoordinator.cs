@@ -126,8 +126,10 @@ namespace Agilent.B1500.Test.Operation
             {
                 workspace.OpenWorkspace(name);
             }
-            catch (Exception e) when (e is ArgumentException || e is IOException || e is UnauthorizedAccessException || e is NlsException)
+            catch (Exception e)
             {
+                // A name or folder the service refuses is shown; anything else is not this operator's to handle.
+                if (!(e is ArgumentException || e is IOException || e is UnauthorizedAccessException || e is NlsException)) throw;
                 new MessageDialog().Notify(e);
                 return;
             }
