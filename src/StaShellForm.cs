@@ -746,10 +746,18 @@ namespace Agilent.B1500.StaShell
 
         private void menuFileCloseWorkspace_Click(object sender, EventArgs e)
         {
-            // Mono runs a shortcut's Click without its menu's Popup, which sets whether the item is enabled.
-            menuFile_Popup(menuFile, e);
-            if (menuFileCloseWorkspace.Enabled)
-                closingWorkspace(this, e);
+            closingWorkspace(this, e);
+        }
+
+        /// <summary>
+        /// As under .NET, the Close Workspace shortcut first lets the File menu's Popup set whether
+        /// the item is enabled; Mono runs an enabled item's Click without it.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (keyData == (Keys)menuFileCloseWorkspace.Shortcut)
+                menuFile_Popup(menuFile, EventArgs.Empty);
+            return base.ProcessCmdKey(ref msg, keyData);
         }
 
         /// <summary>

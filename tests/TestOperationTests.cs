@@ -94,6 +94,7 @@ namespace Agilent.B1500.StaShell.Tests
                 driver.Pump(0.3);
                 Assert.True(driver.Menu("File", "Close Workspace").Visible);
                 Assert.False(driver.Button("Single").Enabled);
+                Assert.DoesNotContain(driver.Dialogs, d => d.EndsWith("close the workspace?"));
 
                 driver.Popup("File");
                 Assert.False(driver.Menu("File", "Exit").Enabled);
@@ -107,6 +108,10 @@ namespace Agilent.B1500.StaShell.Tests
                 Assert.StartsWith("Close", driver.Dialogs[shown]);
 
                 driver.Until(() => driver.Button("Single").Enabled);
+                // Once the run has ended, Ctrl+W asks to close the workspace.
+                driver.Answer(ShellDriver.AnswerWith("Cancel"));
+                driver.Shortcut(Keys.Control | Keys.W);
+                Assert.Contains(driver.Dialogs, d => d.EndsWith("close the workspace?"));
                 driver.Popup("File");
                 Assert.True(driver.Menu("File", "Exit").Enabled);
                 Assert.True(driver.Menu("File", "Save Data").Enabled);

@@ -744,7 +744,10 @@ namespace Agilent.B1500.Test.Operation
             {
                 picture.Save(stream, ImageFormat.Bmp);
                 bitmap = stream.ToArray();
-                dpi = picture.HorizontalResolution;
+                using (Graphics g = Graphics.FromImage(picture))
+                {
+                    dpi = g.DpiX;
+                }
             }
             // A bitmap file is a 14-byte file header, then the bitmap info and the bits; the header
             // tells where the bits start.
