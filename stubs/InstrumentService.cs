@@ -4,7 +4,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using Agilent.B1500.Nls;
 using Agilent.B1500.Session;
@@ -149,7 +148,7 @@ namespace Agilent.B1500.Session
         {
             if (service == null) throw new ObjectDisposedException("LogReader");
             if (!File.Exists(service.LogPath)) return new LogRecord[0];
-            return File.ReadAllLines(service.LogPath).Select(line => new LogRecord(line)).ToArray();
+            return Array.ConvertAll(File.ReadAllLines(service.LogPath), delegate (string line) { return new LogRecord(line); });
         }
 
         public void Close()
@@ -183,7 +182,7 @@ namespace Agilent.B1500.Session
 
         public string[] Modules
         {
-            get { return Enumerable.Range(1, 4).Select(i => "SMU" + i).ToArray(); }
+            get { return new string[] { "SMU1", "SMU2", "SMU3", "SMU4" }; }
         }
 
         /// <summary>

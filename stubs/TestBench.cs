@@ -4,7 +4,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Xml;
 using Agilent.B1500.Nls;
@@ -81,7 +80,9 @@ namespace Agilent.B1500.Session
             get
             {
                 if (!Directory.Exists(Root)) return new string[0];
-                return Directory.GetDirectories(Root).Select(Path.GetFileName).OrderBy(name => name).ToArray();
+                string[] names = Array.ConvertAll(Directory.GetDirectories(Root), Path.GetFileName);
+                Array.Sort(names);
+                return names;
             }
         }
 

@@ -124,8 +124,8 @@ namespace Agilent.B1500.Test.Operation
                 OperatorDialog.Add(d.Body, new Label(), "Model: " + configuration.QuerySpaModel());
                 OperatorDialog.Add(d.Body, new Label(), "Modules: " + string.Join(", ", configuration.Modules));
                 OperatorDialog.Add(d.Body, new Label(), "Log:");
-                OperatorDialog.AddText(d.Body, string.Join(Environment.NewLine, logReader.Read().Select(record => record.Message)),
-                    ScrollBars.Both, new Size(450, 220));
+                string[] lines = Array.ConvertAll(logReader.Read(), delegate (LogRecord record) { return record.Message; });
+                OperatorDialog.AddText(d.Body, string.Join(Environment.NewLine, lines), ScrollBars.Both, new Size(450, 220));
                 d.AddButton("OK", DialogResult.Cancel);
                 d.ShowModal(itemizer);
             }
@@ -167,7 +167,8 @@ namespace Agilent.B1500.Test.Operation
         /// </summary>
         private void SaveStandbyGroup(string[] previous)
         {
-            string[] group = groupBoxes.Where(box => box.Checked).Select(box => box.Text).ToArray();
+            string[] group = groupBoxes.FindAll(delegate (CheckBox box) { return box.Checked; })
+                .ConvertAll(delegate (CheckBox box) { return box.Text; }).ToArray();
             if (group.SequenceEqual(previous)) return;
             try
             {
