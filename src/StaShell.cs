@@ -1155,9 +1155,7 @@ namespace Agilent.B1500.StaShell
 
             if (autoCalOp != null)
             {
-                // testBench is dereferenced without a null check. This path relies on a workspace
-                // having been opened before an alarm can reach it.
-                if (testBench.Console.State == States.Void)
+                if (!IsTestInProgress())
                 {
                     if (!IsStandbyOn())
                         autoCalOp.ShowGuiAsModal();     // インタラプト発生時に試験状態が動的に変化しない前提
@@ -1213,9 +1211,9 @@ namespace Agilent.B1500.StaShell
                 UpdateCalibrationOperability();
             }
 
-            // Once standby goes off while no test is running, any runtime error held by the
-            // console is surfaced to the user. Both branches report it the same way.
-            if (!IsTestInProgress())
+            // Once standby goes off while a test bench exists and no test is running, any runtime
+            // error held by the console is surfaced to the user. Both branches report it the same way.
+            if ((testBench != null) && !IsTestInProgress())
             {
                 try
                 {
@@ -1237,9 +1235,9 @@ namespace Agilent.B1500.StaShell
         /// </summary>
         private void HandleSmuSelectorCommunicationError(object sender, EventArgs args)
         {
-            // A communication error is surfaced only when no test is running; during a test the
-            // error is not shown here.
-            if (!IsTestInProgress())
+            // A communication error is surfaced only when a test bench exists and no test is
+            // running; otherwise the console keeps holding it and the error is not shown here.
+            if ((testBench != null) && !IsTestInProgress())
             {
                 try
                 {

@@ -294,7 +294,7 @@ namespace Agilent.B1500.Session
     }
 
     /// <summary>
-    /// Falls due every INSTRUMENT_AUTOCAL_SECONDS while enabled and while a bench exists.
+    /// Falls due every INSTRUMENT_AUTOCAL_SECONDS while enabled.
     /// </summary>
     internal class RegularCalibration : IRegularCalibration, IDisposable
     {
@@ -314,7 +314,7 @@ namespace Agilent.B1500.Session
 
         private void FallDue(object state)
         {
-            if (Enabled && service.Bench != null)
+            if (Enabled)
             {
                 suspending = true;
                 alarmed.Set();

@@ -136,6 +136,16 @@ namespace Agilent.B1500.StaShell.Tests
                 });
                 driver.Until(() => File.ReadAllText(Path.Combine(driver.Data, "installation.log")).Contains("Self-calibration started"));
                 Assert.Equal(1, mostOpen);
+
+                // Back at the workspace prompt, a due calibration is still asked for.
+                bool askedAtPrompt = false;
+                driver.Answer(dialog =>
+                {
+                    askedAtPrompt |= dialog.Text == "Automatic Calibration" && driver.Button("Open") != null;
+                    return ShellDriver.AnswerWith("Later")(dialog) || ShellDriver.AnswerWith("OK")(dialog);
+                });
+                driver.Menu("File", "Close Workspace").PerformClick();
+                driver.Until(() => askedAtPrompt);
             }
         }
 
