@@ -181,7 +181,7 @@ namespace Agilent.B1500.StaShell
         { get { return this; } }
 
         public Form LayoutNorm
-        { get { return copyright != null && copyright.Visible ? copyright : (Form)this; } }
+        { get { return copyright != null && copyright.Visible ? copyright : this; } }
 
 
         public IItemizer Itemizer
